@@ -1,0 +1,33 @@
+using System;
+using System.Web;
+using System.Web.Mvc;
+
+namespace CRM_MVC.Controllers
+{
+    public class AttendanceController : Controller
+    {
+       
+        // GET: Attendance
+        public ActionResult Index()
+        {
+            return View();
+        }
+        [AllowAnonymous]
+        [HttpGet]
+        public ActionResult AddAttendance()
+        {
+            return View();
+        }
+
+        /// <summary>
+        /// AllowAnonymous makes MVC skip the Authorize check below, so this page opens without
+        /// signing in.
+        /// </summary>
+        [AllowAnonymous]
+        [Authorize]
+        public ActionResult ViewAttendance()
+        {
+            return View();
+        }
+    }
+}

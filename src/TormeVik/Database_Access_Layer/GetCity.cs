@@ -1,0 +1,136 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.Web;
+using System.Net;
+using System.Xml;
+
+namespace TormeVik.Database_Access_Layer
+{
+    public class GetCity
+    {
+        string Location = string.Empty;
+        string city = String.Empty;
+        string state = String.Empty;
+        string country = String.Empty;
+        string trim = String.Empty;
+
+        public string City
+        {
+            get
+            {
+                return city;
+            }
+            set
+            {
+                city = value;
+            }
+        }
+        public string State
+        {
+            get
+            {
+                return state;
+            }
+            set
+            {
+                state = value;
+            }
+        }
+        public string Country
+        {
+            get
+            {
+                return country;
+            }
+            set
+            {
+                country = value;
+            }
+        }
+
+
+        public void GetGeoCity(string url)
+        {
+            HttpWebRequest request = null;
+            HttpWebResponse response = null;
+            XmlDocument xd = null;
+            XmlTextReader xtr = null;
+            try
+            {
+                request = (HttpWebRequest)WebRequest.Create(url);
+                request.Method = "GET";
+                request.ContentType = "text/xml; encoding='utf-8'";
+
+                response = (HttpWebResponse)request.GetResponse();
+
+                xd = new XmlDocument();
+                xtr = new XmlTextReader(response.GetResponseStream());
+
+                xd.Load(xtr);
+
+                XmlElement elem = xd.DocumentElement;
+                XmlNodeList nodelistc;
+                XmlNodeList nodelists = elem.SelectNodes("//query/regionName");
+                foreach (XmlNode node in nodelists)
+                {
+
+                    Location = Convert.ToString(node.InnerXml);
+
+                    state = ReplaceReservedChars(Location);
+                }
+
+
+                nodelists = elem.SelectNodes("//query/city");
+                foreach (XmlNode node in nodelists)
+                {
+
+                    string Location = Convert.ToString(node.InnerXml);
+
+                    city = ReplaceReservedChars(Location);
+                }
+
+
+                nodelistc = elem.SelectNodes("//query/country");
+                foreach (XmlNode node in nodelistc)
+                {
+
+                    string Location = Convert.ToString(node.InnerXml);
+
+                    country = ReplaceReservedChars(Location);
+                }
+
+
+
+            }
+            catch (Exception)
+            {
+
+
+            }
+
+
+        }
+
+
+        public string ReplaceReservedChars(string strValue)
+        {
+            char[] reservedChars = new char[] { '/', ':', '*', '?', '\"', '<', '>', '|', '!', '@', '#', '$', '%', '^', '&', '(', ')', '{', '}', '[', ']', '\\', ';', '.', '+', '-', '_', '=', '~', '`' };
+            foreach (char c in reservedChars)
+            {
+                strValue = strValue.Replace(c.ToString(), String.Empty);
+            }
+
+
+            StringBuilder sb = new StringBuilder(strValue);
+            sb.Remove(0, 5);
+            strValue = sb.ToString();
+            return strValue;
+        }
+
+
+
+
+    }
+
+}
