@@ -8,11 +8,13 @@ using System.Web;
 using System.Web.Mvc;
 using System.Web.Security;
 using JalnoNia.Filters;
+using MvcMembershipProvider.Filters;
 using System.Data;
 
 
 namespace CRM_MVC.Controllers
 {
+    [InitializeSimpleMembership]
     public class AccountController : Controller
     {
         #region Login Page
@@ -71,6 +73,8 @@ namespace CRM_MVC.Controllers
         [ValidateAntiForgeryToken]
         public ActionResult LogOff()
         {
+            FormsAuthentication.SignOut();
+            Session.Abandon();
             return RedirectToAction("Login", "Account");
         }
         #endregion

@@ -207,7 +207,7 @@ namespace CRM_MVC.Models
 
              publicIP = "203.0.113.10"; 
            
-            url = "http://ip-api.com/xml/" + publicIP + "";
+            url = ConfigurationManager.AppSettings["GeoIpUrl"] + publicIP + "";
             _GetCity.GetGeoCity(url);
 
             SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["Admin"].ConnectionString);
@@ -346,7 +346,7 @@ namespace CRM_MVC.Models
             string publicIP=string.Empty;
 
             publicIP = "203.0.113.10"; 
-            url = "http://ip-api.com/xml/" + publicIP + "";
+            url = ConfigurationManager.AppSettings["GeoIpUrl"] + publicIP + "";
 
             _GetCity.GetGeoCity(url);
 

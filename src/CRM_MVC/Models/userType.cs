@@ -76,15 +76,15 @@ namespace CRM_MVC.Models
 
 
         /// <summary>
-        /// Only ID, code, name and CreatedDate are filled; other DomainView members keep their
+        /// Only ID, code, name and CreatedDate are filled; other Domain members keep their
         /// defaults. A DBNull CreatedDate becomes DateTime.MinValue, and the string round trip
         /// drops fractions of a second.
         /// </summary>
-        public List<DomainView> GetDomainViews()
+        public List<Domain> GetDomainViews()
         {
             using (SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["Admin"].ConnectionString))
             {
-                List<DomainView> masters = new List<DomainView>();
+                List<Domain> masters = new List<Domain>();
                 SqlCommand cmd = new SqlCommand("GetFullDomain", con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 SqlDataAdapter adapter = new SqlDataAdapter(cmd);
@@ -95,7 +95,7 @@ namespace CRM_MVC.Models
 
                 foreach (DataRow dr in dt.Rows)
                 {
-                    masters.Add(new DomainView
+                    masters.Add(new Domain
                     {
                         DomainID = Convert.ToInt32(dr["DomainID"]),
                         DomainCode = Convert.ToString(dr["DomainCode"]),

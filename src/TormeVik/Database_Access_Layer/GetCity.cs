@@ -68,6 +68,7 @@ namespace TormeVik.Database_Access_Layer
                 xtr = new XmlTextReader(response.GetResponseStream());
 
                 xd.Load(xtr);
+                response.Close();
 
                 XmlElement elem = xd.DocumentElement;
                 XmlNodeList nodelistc;

@@ -54,6 +54,7 @@ namespace TormeVik.Database_Access_Layer
                 xtr = new XmlTextReader(response.GetResponseStream());
 
                 xd.Load(xtr);
+                response.Close();
 
                 XmlElement elem = xd.DocumentElement;
                 XmlNodeList nodelistln = elem.SelectNodes("//query/lat");
@@ -86,7 +87,7 @@ namespace TormeVik.Database_Access_Layer
 
         public string ReplaceReservedChars(string strValue)
         {
-            char[] reservedChars = new char[] { '/', ':', '*', '?', '\"', '<', '>', '|', '!', '@', '#', '$', '%', '^', '&', '(', ')', '{', '}', '[', ']', '\\', ';', '+', '-', '_', '=', '~', '`' };
+            char[] reservedChars = new char[] { '/', ':', '*', '?', '\"', '<', '>', '|', '!', '@', '#', '$', '%', '^', '&', '(', ')', '{', '}', '[', ']', '\\', ';', '+', '_', '=', '~', '`' };
             foreach (char c in reservedChars)
             {
                 strValue = strValue.Replace(c.ToString(), String.Empty);

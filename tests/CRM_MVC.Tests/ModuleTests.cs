@@ -1,0 +1,124 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Web.Script.Serialization;
+using Xunit;
+
+namespace CRM_MVC.Tests
+{
+    /// <summary>Modules with their roles and parents, and the modules assigned to a user.</summary>
+    public class ModuleTests
+    {
+        readonly Site site = new Site();
+        readonly string domain = Site.Unique("dom");
+        readonly int domainId, iconId, role1, role2;
+
+        public ModuleTests()
+        {
+            site.SignIn();
+            domainId = Site.IdOf(site.Submit("/Account/Domain", "/Account/Domain", "DomainCode", "M", "DomainName", domain), domain, "DomainID");
+            string icon = Site.Unique("icon");
+            iconId = Site.IdOf(site.Submit("/Account/AddIcon", "/Account/AddIcon", "IconName", icon, "ClassName", "fa", "Status", "A"), icon, "IconID");
+            role1 = AddRole();
+            role2 = AddRole();
+        }
+
+        int AddRole()
+        {
+            string title = Site.Unique("role");
+            return Site.IdOf(site.Submit("/Account/AddRoles", "/Account/AddRoles", "Title", title, "Status", "A"), title, "RoleID");
+        }
+
+        static object[] Json(string text, string member = null)
+        {
+            object answer = new JavaScriptSerializer().DeserializeObject(text);
+            return (object[])(member == null ? answer : ((Dictionary<string, object>)answer)[member]);
+        }
+
+        static IEnumerable<Dictionary<string, object>> Rows(object[] rows)
+        {
+            return rows.Cast<Dictionary<string, object>>();
+        }
+
+        /// <summary>Adds a module through the AddModules form with the given roles checked; answers its id.</summary>
+        int AddModule(string name, int parentId, params int[] checkedRoles)
+        {
+            var fields = new List<string> { "DomainID", domainId.ToString(), "IconID", iconId.ToString(), "ParentModuleID", parentId.ToString(),
+                "ModuleName", name, "Url", "/Account/" + name, "Status", "A" };
+            int[] roles = { role1, role2 };
+            for (int i = 0; i < roles.Length; i++)
+                fields.AddRange(new[] { "roles[" + i + "].RoleID", roles[i].ToString(), "roles[" + i + "].IsChecked", checkedRoles.Contains(roles[i]).ToString() });
+            site.Submit("/Account/AddModules", "/Account/AddModules", fields.ToArray());
+            Assert.Equal("/Account/ViewModules", site.LastUrl);
+            return (int)Rows(Json(site.Post("/Account/ViewModulesDetails"), "list")).Single(m => (string)m["ModuleName"] == name)["ModuleID"];
+        }
+
+        List<string> RoleNames(int moduleId)
+        {
+            return Rows(Json(site.Post("/Account/ViewModulesDetails"), "myitems")).Where(r => (int)r["ModuleID"] == moduleId)
+                .Select(r => (string)r["RoleName"]).ToList();
+        }
+
+        [Fact]
+        public void ModuleIsAddedWithParentIconAndRoles()
+        {
+            int parent = AddModule(Site.Unique("parent"), 0);
+            string name = Site.Unique("mod");
+            int id = AddModule(name, parent, role1, role2);
+
+            var module = Rows(Json(site.Post("/Account/ViewModulesDetails"), "list")).Single(m => (int)m["ModuleID"] == id);
+            Assert.Equal(parent, module["ParentModuleID"]);
+            Assert.Equal(iconId, module["IconID"]);
+            Assert.Equal(2, RoleNames(id).Count);
+            Assert.Contains(name, Rows(Json(site.Get("/Account/ParentModule_Bind?DomainID=" + domainId))).Select(m => (string)m["Text"]));
+        }
+
+        [Fact]
+        public void ModuleIsEdited()
+        {
+            string parentName = Site.Unique("parent");
+            int parent = AddModule(parentName, 0);
+            int id = AddModule(Site.Unique("mod"), parent, role1);
+
+            Assert.Contains("selected=\"selected\" value=\"" + domainId + "\"", site.Get("/Account/EditModules/" + id));
+            Assert.Equal(parentName, Json(site.Get("/Account/EditParentModule_Bind?DomainID=" + domainId + "&ParentModuleID=" + parent))
+                .Cast<Dictionary<string, object>>().First()["Text"]);
+            Assert.Equal(new object[] { role1 }, Rows(Json(site.Post("/Account/BindEditRoleModules", "ModuleID", id.ToString()), "roles")).Select(r => r["RoleID"]));
+
+            string name = Site.Unique("renamed");
+            site.Post("/Account/UpdateModules", "ModuleID", id.ToString(), "DomainID", domainId.ToString(), "ParentModuleID", "0",
+                "IconID", iconId.ToString(), "ModuleName", name, "Url", "/x", "Status", "I", "RoleID", role2.ToString());
+
+            var module = Rows(Json(site.Post("/Account/ViewModulesDetails"), "list")).Single(m => (int)m["ModuleID"] == id);
+            Assert.Equal(name, module["ModuleName"]);
+            Assert.Equal(0, module["ParentModuleID"]);
+            Assert.Equal(1, RoleNames(id).Count);
+            Assert.Equal(new object[] { role2 }, Rows(Json(site.Post("/Account/BindEditRoleModules", "ModuleID", id.ToString()), "roles")).Select(r => r["RoleID"]));
+        }
+
+        [Fact]
+        public void ModuleIsDeleted()
+        {
+            int id = AddModule(Site.Unique("mod"), 0, role1);
+            site.Post("/Account/DeleteModule", "ModuleID", id.ToString());
+            Assert.DoesNotContain(Rows(Json(site.Post("/Account/ViewModulesDetails"), "list")), m => (int)m["ModuleID"] == id);
+        }
+
+        [Fact]
+        public void AssignedModulesFormTheUsersMenu()
+        {
+            string first = Site.Unique("mod"), second = Site.Unique("mod");
+            int id1 = AddModule(first, 0), id2 = AddModule(second, 0);
+            string user = Site.Unique("user");
+            int adminId = Site.IdOf(site.AddUser(user), user, "AdminID");
+
+            site.Post("/Account/CreateUserModules", "AdminID", adminId.ToString(), "RoleID", role1.ToString(),
+                "ModuleID", id1.ToString(), "ModuleID", id2.ToString());
+            Assert.Equal(new object[] { id1, id2 }, Rows(Json(site.Get("/Account/BindViewModule?AdminID=" + adminId))).Select(m => m["ModuleID"]));
+
+            string home = new Site().SignIn(user, "secret1");
+            Assert.Contains("<h4>" + domain + "</h4>", home);
+            Assert.Contains(">" + first + "</a>", home);
+            Assert.Contains(">" + second + "</a>", home);
+        }
+    }
+}
