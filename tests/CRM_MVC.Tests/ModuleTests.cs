@@ -91,7 +91,7 @@ namespace CRM_MVC.Tests
             var module = Rows(Json(site.Post("/Account/ViewModulesDetails"), "list")).Single(m => (int)m["ModuleID"] == id);
             Assert.Equal(name, module["ModuleName"]);
             Assert.Equal(0, module["ParentModuleID"]);
-            Assert.Equal(1, RoleNames(id).Count);
+            Assert.Single(RoleNames(id));
             Assert.Equal(new object[] { role2 }, Rows(Json(site.Post("/Account/BindEditRoleModules", "ModuleID", id.ToString()), "roles")).Select(r => r["RoleID"]));
         }
 
