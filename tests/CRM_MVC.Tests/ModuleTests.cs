@@ -28,15 +28,17 @@ namespace CRM_MVC.Tests
             return Site.IdOf(site.Submit("/Account/AddRoles", "/Account/AddRoles", "Title", title, "Status", "A"), title, "RoleID");
         }
 
-        static object[] Json(string text, string member = null)
+        /// <summary>The rows of a JSON array answer, or of its array member.</summary>
+        static IEnumerable<Dictionary<string, object>> Json(string text, string member = null)
         {
             object answer = new JavaScriptSerializer().DeserializeObject(text);
-            return (object[])(member == null ? answer : ((Dictionary<string, object>)answer)[member]);
+            return ((object[])(member == null ? answer : ((Dictionary<string, object>)answer)[member])).Cast<Dictionary<string, object>>();
         }
 
-        static IEnumerable<Dictionary<string, object>> Rows(object[] rows)
+        /// <summary>The modules that ViewModules shows.</summary>
+        IEnumerable<Dictionary<string, object>> Modules()
         {
-            return rows.Cast<Dictionary<string, object>>();
+            return Json(site.Post("/Account/ViewModulesDetails"), "list");
         }
 
         /// <summary>Adds a module through the AddModules form with the given roles checked; answers its id.</summary>
@@ -49,12 +51,12 @@ namespace CRM_MVC.Tests
                 fields.AddRange(new[] { "roles[" + i + "].RoleID", roles[i].ToString(), "roles[" + i + "].IsChecked", checkedRoles.Contains(roles[i]).ToString() });
             site.Submit("/Account/AddModules", "/Account/AddModules", fields.ToArray());
             Assert.Equal("/Account/ViewModules", site.LastUrl);
-            return (int)Rows(Json(site.Post("/Account/ViewModulesDetails"), "list")).Single(m => (string)m["ModuleName"] == name)["ModuleID"];
+            return (int)Modules().Single(m => (string)m["ModuleName"] == name)["ModuleID"];
         }
 
         List<string> RoleNames(int moduleId)
         {
-            return Rows(Json(site.Post("/Account/ViewModulesDetails"), "myitems")).Where(r => (int)r["ModuleID"] == moduleId)
+            return Json(site.Post("/Account/ViewModulesDetails"), "myitems").Where(r => (int)r["ModuleID"] == moduleId)
                 .Select(r => (string)r["RoleName"]).ToList();
         }
 
@@ -65,11 +67,11 @@ namespace CRM_MVC.Tests
             string name = Site.Unique("mod");
             int id = AddModule(name, parent, role1, role2);
 
-            var module = Rows(Json(site.Post("/Account/ViewModulesDetails"), "list")).Single(m => (int)m["ModuleID"] == id);
+            var module = Modules().Single(m => (int)m["ModuleID"] == id);
             Assert.Equal(parent, module["ParentModuleID"]);
             Assert.Equal(iconId, module["IconID"]);
             Assert.Equal(2, RoleNames(id).Count);
-            Assert.Contains(name, Rows(Json(site.Get("/Account/ParentModule_Bind?DomainID=" + domainId))).Select(m => (string)m["Text"]));
+            Assert.Contains(name, Json(site.Get("/Account/ParentModule_Bind?DomainID=" + domainId)).Select(m => (string)m["Text"]));
         }
 
         [Fact]
@@ -80,19 +82,18 @@ namespace CRM_MVC.Tests
             int id = AddModule(Site.Unique("mod"), parent, role1);
 
             Assert.Contains("selected=\"selected\" value=\"" + domainId + "\"", site.Get("/Account/EditModules/" + id));
-            Assert.Equal(parentName, Json(site.Get("/Account/EditParentModule_Bind?DomainID=" + domainId + "&ParentModuleID=" + parent))
-                .Cast<Dictionary<string, object>>().First()["Text"]);
-            Assert.Equal(new object[] { role1 }, Rows(Json(site.Post("/Account/BindEditRoleModules", "ModuleID", id.ToString()), "roles")).Select(r => r["RoleID"]));
+            Assert.Equal(parentName, Json(site.Get("/Account/EditParentModule_Bind?DomainID=" + domainId + "&ParentModuleID=" + parent)).First()["Text"]);
+            Assert.Equal(new object[] { role1 }, Json(site.Post("/Account/BindEditRoleModules", "ModuleID", id.ToString()), "roles").Select(r => r["RoleID"]));
 
             string name = Site.Unique("renamed");
             site.Post("/Account/UpdateModules", "ModuleID", id.ToString(), "DomainID", domainId.ToString(), "ParentModuleID", "0",
                 "IconID", iconId.ToString(), "ModuleName", name, "Url", "/x", "Status", "I", "RoleID", role2.ToString());
 
-            var module = Rows(Json(site.Post("/Account/ViewModulesDetails"), "list")).Single(m => (int)m["ModuleID"] == id);
+            var module = Modules().Single(m => (int)m["ModuleID"] == id);
             Assert.Equal(name, module["ModuleName"]);
             Assert.Equal(0, module["ParentModuleID"]);
             Assert.Single(RoleNames(id));
-            Assert.Equal(new object[] { role2 }, Rows(Json(site.Post("/Account/BindEditRoleModules", "ModuleID", id.ToString()), "roles")).Select(r => r["RoleID"]));
+            Assert.Equal(new object[] { role2 }, Json(site.Post("/Account/BindEditRoleModules", "ModuleID", id.ToString()), "roles").Select(r => r["RoleID"]));
         }
 
         [Fact]
@@ -100,7 +101,7 @@ namespace CRM_MVC.Tests
         {
             int id = AddModule(Site.Unique("mod"), 0, role1);
             site.Post("/Account/DeleteModule", "ModuleID", id.ToString());
-            Assert.DoesNotContain(Rows(Json(site.Post("/Account/ViewModulesDetails"), "list")), m => (int)m["ModuleID"] == id);
+            Assert.DoesNotContain(Modules(), m => (int)m["ModuleID"] == id);
         }
 
         [Fact]
@@ -113,7 +114,7 @@ namespace CRM_MVC.Tests
 
             site.Post("/Account/CreateUserModules", "AdminID", adminId.ToString(), "RoleID", role1.ToString(),
                 "ModuleID", id1.ToString(), "ModuleID", id2.ToString());
-            Assert.Equal(new object[] { id1, id2 }, Rows(Json(site.Get("/Account/BindViewModule?AdminID=" + adminId))).Select(m => m["ModuleID"]));
+            Assert.Equal(new object[] { id1, id2 }, Json(site.Get("/Account/BindViewModule?AdminID=" + adminId)).Select(m => m["ModuleID"]));
 
             string home = new Site().SignIn(user, "secret1");
             Assert.Contains("<h4>" + domain + "</h4>", home);
