@@ -20,7 +20,7 @@ namespace CRM_MVC.Tests
             Assert.Contains("<span id=\"LastVisitIP\">203.0.113.10</span>", edit);
             Assert.Contains("<span id=\"LastVisitLocation\">Pune</span>", edit);
 
-            site.Post("/Account/EditUser", "AdminID", id.ToString(), "UserName", name, "FirstName", "Geo", "EmployeeCode", "E2",
+            site.Submit("/Account/EditUser?AdminID=" + id, "/Account/EditUser", "AdminID", id.ToString(), "UserName", name, "FirstName", "Geo", "EmployeeCode", "E2",
                 "DOB", "1990-01-01", "Gender", "M", "DOJ", "2020-01-01", "IsAdmin", "N", "IsActive", "Y");
             edit = site.Get("/Account/EditUser?AdminID=" + id);
             Assert.Contains("value=\"Geo\"", edit);
@@ -44,8 +44,10 @@ namespace CRM_MVC.Tests
         public void AttendancePagesAndAccountIndexOpen()
         {
             var site = new Site();
-            Assert.Contains("<h2>View Attendance</h2>", site.Get("/Attendance/ViewAttendance"));
+            site.Get("/Attendance/ViewAttendance");
+            Assert.Equal("/Account/Login", site.LastUrl);
             site.SignIn();
+            Assert.Contains("<h2>View Attendance</h2>", site.Get("/Attendance/ViewAttendance"));
             Assert.Contains("<h2>Attendance</h2>", site.Get("/Attendance/Index"));
             Assert.Contains("<h2>Add Attendance</h2>", site.Get("/Attendance/AddAttendance"));
             Assert.Contains("<h2>Account</h2>", site.Get("/Account/Index"));

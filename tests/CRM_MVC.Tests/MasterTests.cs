@@ -16,12 +16,12 @@ namespace CRM_MVC.Tests
             int id = Site.IdOf(list, name, "AdminID");
 
             Assert.Contains("value=\"First" + name + "\"", site.Get("/Account/EditUser?AdminID=" + id));
-            list = site.Post("/Account/EditUser", "AdminID", id.ToString(), "UserName", name, "FirstName", "Renamed",
+            list = site.Submit("/Account/EditUser?AdminID=" + id, "/Account/EditUser", "AdminID", id.ToString(), "UserName", name, "FirstName", "Renamed",
                 "LastName", "Person", "EmployeeCode", "E1", "DOB", "1991-02-03", "Gender", "M", "DOJ", "2021-04-05",
                 "IsAdmin", "N", "IsActive", "Y");
             Assert.Contains(">Renamed Person<", list);
 
-            Assert.Contains("Deleted successfully", site.Post("/Account/DeleteUserMaster", "AdminID", id.ToString()));
+            Assert.Contains("Deleted successfully", site.Submit("/Account/ViewUser", "/Account/DeleteUserMaster", "AdminID", id.ToString()));
             Assert.DoesNotContain(">" + name + "<", site.Get("/Account/ViewUser"));
         }
 
@@ -35,10 +35,10 @@ namespace CRM_MVC.Tests
             int id = Site.IdOf(list, title, "RoleID");
 
             Assert.Contains("value=\"" + title + "\"", site.Get("/Account/EditRoles?RoleID=" + id));
-            list = site.Post("/Account/EditRoles", "RoleID", id.ToString(), "Title", title + "x", "Status", "I");
+            list = site.Submit("/Account/EditRoles?RoleID=" + id, "/Account/EditRoles", "RoleID", id.ToString(), "Title", title + "x", "Status", "I");
             Assert.Contains(">" + title + "x<", list);
 
-            site.Post("/Account/DeleteRole", "RoleID", id.ToString());
+            site.Submit("/Account/ViewRoles", "/Account/DeleteRole", "RoleID", id.ToString());
             Assert.DoesNotContain(title, site.Get("/Account/ViewRoles"));
         }
 
@@ -51,11 +51,10 @@ namespace CRM_MVC.Tests
             string list = site.Submit("/Account/AddIcon", "/Account/AddIcon", "IconName", name, "ClassName", "fa fa-user", "Status", "A");
             int id = Site.IdOf(list, name, "IconID");
 
-            site.Get("/Account/EditIconMaster?IconID=" + id);
-            list = site.Post("/Account/EditIconMaster", "IconID", id.ToString(), "IconName", name, "ClassName", "fa fa-star", "Status", "A");
+            list = site.Submit("/Account/EditIconMaster?IconID=" + id, "/Account/EditIconMaster", "IconID", id.ToString(), "IconName", name, "ClassName", "fa fa-star", "Status", "A");
             Assert.Contains(">fa fa-star<", list);
 
-            site.Post("/Account/DeleteIconMaster", "IconID", id.ToString());
+            site.Submit("/Account/ViewIcon", "/Account/DeleteIconMaster", "IconID", id.ToString());
             Assert.DoesNotContain(name, site.Get("/Account/ViewIcon"));
         }
 
@@ -69,10 +68,10 @@ namespace CRM_MVC.Tests
             int id = Site.IdOf(list, name, "DomainID");
 
             Assert.Contains("value=\"" + name + "\"", site.Get("/Account/EditDomain?DomainID=" + id));
-            list = site.Post("/Account/EditDomain", "DomainID", id.ToString(), "DomainCode", "D2", "DomainName", name + "x");
+            list = site.Submit("/Account/EditDomain?DomainID=" + id, "/Account/EditDomain", "DomainID", id.ToString(), "DomainCode", "D2", "DomainName", name + "x");
             Assert.Contains(">" + name + "x<", list);
 
-            site.Post("/Account/DeleteDomain", "DomainID", id.ToString());
+            site.Submit("/Account/ViewDomain", "/Account/DeleteDomain", "DomainID", id.ToString());
             Assert.DoesNotContain(name, site.Get("/Account/ViewDomain"));
         }
 
@@ -116,6 +115,34 @@ namespace CRM_MVC.Tests
             var site = new Site();
             site.SignIn(name, "secret1");
             Assert.Equal("/Account/Login", site.LastUrl);
+        }
+
+        [Fact]
+        public void PostsWithoutSignInOrTokenChangeNoUser()
+        {
+            var admin = new Site();
+            admin.SignIn();
+            string name = Site.Unique("kept");
+            string id = Site.IdOf(admin.AddUser(name), name, "AdminID").ToString();
+            string[] edit = { "AdminID", id, "UserName", name, "FirstName", "Changed", "EmployeeCode", "E3",
+                "DOB", "1990-01-01", "Gender", "M", "DOJ", "2020-01-01", "IsAdmin", "Y", "IsActive", "Y" };
+
+            foreach (var site in new[] { new Site(), admin })
+            {
+                Refused(() => site.Post("/Account/EditUser", edit));
+                Refused(() => site.Post("/Account/DeleteUserMaster", "AdminID", id));
+            }
+            Refused(() => new Site().Get("/Account/SaveRepeaterUserRolesItems?AdminID=" + id + "&RoleID=1&ModuleID=1"));
+
+            Assert.Contains(">" + name + "<", admin.Get("/Account/ViewUser"));
+            Assert.Contains("value=\"First" + name + "\"", admin.Get("/Account/EditUser?AdminID=" + id));
+            Assert.Equal("[]", admin.Get("/Account/BindViewModule?AdminID=" + id));
+        }
+
+        /// <summary>Sends a request that the site must turn away, by a redirect or an error page.</summary>
+        static void Refused(System.Action request)
+        {
+            try { request(); } catch (System.Exception) { }
         }
 
         [Fact]

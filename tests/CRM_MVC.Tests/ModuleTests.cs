@@ -86,7 +86,7 @@ namespace CRM_MVC.Tests
             Assert.Equal(new object[] { role1 }, Json(site.Post("/Account/BindEditRoleModules", "ModuleID", id.ToString()), "roles").Select(r => r["RoleID"]));
 
             string name = Site.Unique("renamed");
-            site.Post("/Account/UpdateModules", "ModuleID", id.ToString(), "DomainID", domainId.ToString(), "ParentModuleID", "0",
+            site.Submit("/Account/EditModules/" + id, "/Account/UpdateModules", "ModuleID", id.ToString(), "DomainID", domainId.ToString(), "ParentModuleID", "0",
                 "IconID", iconId.ToString(), "ModuleName", name, "Url", "/x", "Status", "I", "RoleID", role2.ToString());
 
             var module = Modules().Single(m => (int)m["ModuleID"] == id);
@@ -97,10 +97,27 @@ namespace CRM_MVC.Tests
         }
 
         [Fact]
+        public void ModuleSavedWithNoRoleCheckedHasNone()
+        {
+            string name = Site.Unique("norole");
+            site.Submit("/Account/AddModules", "/Account/AddModules", "DomainID", domainId.ToString(), "IconID", iconId.ToString(),
+                "ParentModuleID", "0", "ModuleName", name, "Url", "/n", "Status", "A");
+            int id = (int)Modules().Single(m => (string)m["ModuleName"] == name)["ModuleID"];
+            Assert.Empty(RoleNames(id));
+
+            int edited = AddModule(Site.Unique("mod"), 0, role1);
+            string answer = site.Submit("/Account/EditModules/" + edited, "/Account/UpdateModules", "ModuleID", edited.ToString(),
+                "DomainID", domainId.ToString(), "ParentModuleID", "0", "IconID", iconId.ToString(), "ModuleName", name + "x", "Url", "/x", "Status", "A");
+            Assert.Contains("\"status\":true", answer);
+            Assert.Equal(name + "x", Modules().Single(m => (int)m["ModuleID"] == edited)["ModuleName"]);
+            Assert.Empty(RoleNames(edited));
+        }
+
+        [Fact]
         public void ModuleIsDeleted()
         {
             int id = AddModule(Site.Unique("mod"), 0, role1);
-            site.Post("/Account/DeleteModule", "ModuleID", id.ToString());
+            site.Submit("/Account/ViewModules", "/Account/DeleteModule", "ModuleID", id.ToString());
             Assert.DoesNotContain(Modules(), m => (int)m["ModuleID"] == id);
         }
 
@@ -112,7 +129,7 @@ namespace CRM_MVC.Tests
             string user = Site.Unique("user");
             int adminId = Site.IdOf(site.AddUser(user), user, "AdminID");
 
-            site.Post("/Account/CreateUserModules", "AdminID", adminId.ToString(), "RoleID", role1.ToString(),
+            site.Submit("/Account/UserModules", "/Account/CreateUserModules", "AdminID", adminId.ToString(), "RoleID", role1.ToString(),
                 "ModuleID", id1.ToString(), "ModuleID", id2.ToString());
             Assert.Equal(new object[] { id1, id2 }, Json(site.Get("/Account/BindViewModule?AdminID=" + adminId)).Select(m => m["ModuleID"]));
 

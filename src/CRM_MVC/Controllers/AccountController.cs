@@ -65,6 +65,7 @@ namespace CRM_MVC.Controllers
                         return View(login);
                     }
                 }
+                ModelState.AddModelError("", "UserName or Password is incorrect");
             }
             return View(login);
         }
@@ -86,7 +87,7 @@ namespace CRM_MVC.Controllers
             return View();
         }
         [HttpPost]
-        [AllowAnonymous]
+        [Authorize]
         [MyExceptionHandler]
         [ValidateAntiForgeryToken]
         public ActionResult AddUser(AdminLogin admin)
@@ -108,13 +109,13 @@ namespace CRM_MVC.Controllers
             }
             catch
             {
-                return View();
+                ModelState.AddModelError("", "User could not be added");
+                return View(admin);
             }
 
         }
 
         [Authorize]
-        [AllowAnonymous]
         [MyExceptionHandler]
         public ActionResult ViewUser()
         {
@@ -132,6 +133,8 @@ namespace CRM_MVC.Controllers
         }
 
         [HttpPost]
+        [Authorize]
+        [ValidateAntiForgeryToken]
         public ActionResult EditUser(AdminLogin admin)
         {
             try
@@ -151,6 +154,8 @@ namespace CRM_MVC.Controllers
 
         }
         [HttpPost]
+        [Authorize]
+        [ValidateAntiForgeryToken]
         public ActionResult DeleteUserMaster(int AdminID)
         {
             try
@@ -178,7 +183,6 @@ namespace CRM_MVC.Controllers
         }
         [HttpPost]
         [Authorize]
-        [AllowAnonymous]
         [ValidateAntiForgeryToken]
         public ActionResult AddRoles(BD_Roles roles)
         {
@@ -218,6 +222,8 @@ namespace CRM_MVC.Controllers
         }
 
         [HttpPost]
+        [Authorize]
+        [ValidateAntiForgeryToken]
         public ActionResult EditRoles(BD_Roles roles)
         {
             try
@@ -240,6 +246,8 @@ namespace CRM_MVC.Controllers
             }
         }
         [HttpPost]
+        [Authorize]
+        [ValidateAntiForgeryToken]
         public ActionResult DeleteRole(int RoleID)
         {
             try
@@ -266,7 +274,6 @@ namespace CRM_MVC.Controllers
         }
         [HttpPost]
         [Authorize]
-        [AllowAnonymous]
         [ValidateAntiForgeryToken]
         public ActionResult AddIcon(IconMaster master)
         {
@@ -278,7 +285,7 @@ namespace CRM_MVC.Controllers
                     int IconId = insert.AddNewIcon(master);
                     if (IconId != 0)
                     {
-                        ViewBag.Message = "Icon added successfully";
+                        TempData["Message"] = "Icon added successfully";
                         return RedirectToAction("ViewIcon", "Account");
                     }
                 }
@@ -290,7 +297,6 @@ namespace CRM_MVC.Controllers
             }
         }
         [Authorize]
-        [AllowAnonymous]
         [MyExceptionHandler]
         public ActionResult ViewIcon()
         {
@@ -310,6 +316,8 @@ namespace CRM_MVC.Controllers
         }
 
         [HttpPost]
+        [Authorize]
+        [ValidateAntiForgeryToken]
         public ActionResult EditIconMaster(IconMaster master)
         {
             try
@@ -327,6 +335,8 @@ namespace CRM_MVC.Controllers
             }
         }
         [HttpPost]
+        [Authorize]
+        [ValidateAntiForgeryToken]
         public ActionResult DeleteIconMaster(int IconID)
         {
             try
@@ -346,7 +356,6 @@ namespace CRM_MVC.Controllers
         #endregion
         #region Domain
         [Authorize]
-        [AllowAnonymous]
         [MyExceptionHandler]
         public ActionResult Domain()
         {
@@ -355,7 +364,6 @@ namespace CRM_MVC.Controllers
 
         [HttpPost]
         [Authorize]
-        [AllowAnonymous]
         [MyExceptionHandler]
         [ValidateAntiForgeryToken]
         public ActionResult Domain(Domain domain)
@@ -370,7 +378,7 @@ namespace CRM_MVC.Controllers
                     if (DomainId != 0)
                     {
                         Session["returnID"] = DomainId.ToString();
-                        ViewBag.Message = "Domain added successfully";
+                        TempData["Message"] = "Domain added successfully";
                         return RedirectToAction("ViewDomain", "Account");
                     }
 
@@ -384,7 +392,6 @@ namespace CRM_MVC.Controllers
 
         }
         [Authorize]
-        [AllowAnonymous]
         [MyExceptionHandler]
         public ActionResult ViewDomain()
         {
@@ -405,6 +412,8 @@ namespace CRM_MVC.Controllers
         }
 
         [HttpPost]
+        [Authorize]
+        [ValidateAntiForgeryToken]
         public ActionResult EditDomain(Domain master)
         {
             try
@@ -422,6 +431,8 @@ namespace CRM_MVC.Controllers
             }
         }
         [HttpPost]
+        [Authorize]
+        [ValidateAntiForgeryToken]
         public ActionResult DeleteDomain(int DomainID)
         {
             try
@@ -441,7 +452,6 @@ namespace CRM_MVC.Controllers
         #endregion
         #region Modules
         [Authorize]
-        [AllowAnonymous]
         [MyExceptionHandler]
         public ActionResult AddModules()
         {
@@ -466,7 +476,6 @@ namespace CRM_MVC.Controllers
         }
         [HttpPost]
         [Authorize]
-        [AllowAnonymous]
         [MyExceptionHandler]
         [ValidateAntiForgeryToken]
         public ActionResult AddModules(BD_Modules modules)
@@ -480,7 +489,7 @@ namespace CRM_MVC.Controllers
                 int ModuleId = con.AddModules(modules);
                 SiteRoleModules item = new SiteRoleModules();
                 item.ModuleID = ModuleId;
-                string ids = selectRepeaterItems(modules.roles);
+                string ids = selectRepeaterItems(modules.roles ?? new List<RoleModel>());
                 if (ModuleId != 0)
                 {
                     string[] values = ids.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
@@ -502,7 +511,6 @@ namespace CRM_MVC.Controllers
             return RedirectToAction("ViewModules", "Account");
         }
         [Authorize]
-        [AllowAnonymous]
         [MyExceptionHandler]
         public ActionResult ViewModules()
         {
@@ -550,6 +558,8 @@ namespace CRM_MVC.Controllers
             return View(module);
         }
         [HttpPost]
+        [Authorize]
+        [ValidateAntiForgeryToken]
         public ActionResult UpdateModules(int ModuleID, int DomainID, int ParentModuleID, int IconID, string ModuleName,
             string Url, string Status, List<int> RoleID)
         {
@@ -560,11 +570,12 @@ namespace CRM_MVC.Controllers
             BD_Modules emp = new BD_Modules();
             emp.UpdateModules(ModuleID, DomainID, ParentModuleID, IconID, ModuleName,
             Url, Status);
-            UpdateRepeaterUserModulesItems(ModuleID, RoleID);
+            UpdateRepeaterUserModulesItems(ModuleID, RoleID ?? new List<int>());
 
             return Json(new { status = true, Message = "Added successfully" }, JsonRequestBehavior.AllowGet);
 
         }
+        [NonAction]
         public void UpdateRepeaterUserModulesItems(int ModuleID, List<int> RoleID)
         {
 
@@ -581,6 +592,8 @@ namespace CRM_MVC.Controllers
 
 
         [HttpPost]
+        [Authorize]
+        [ValidateAntiForgeryToken]
         public ActionResult DeleteModule(int ModuleID)
         {
             try
@@ -600,7 +613,6 @@ namespace CRM_MVC.Controllers
         #endregion
         #region UserModules
         [Authorize]
-        [AllowAnonymous]
         [MyExceptionHandler]
         public ActionResult UserModules()
         {
@@ -609,6 +621,8 @@ namespace CRM_MVC.Controllers
             return View();
         }
         [HttpPost]
+        [Authorize]
+        [ValidateAntiForgeryToken]
         public ActionResult CreateUserModules(int AdminID, int RoleID, List<int> ModuleID)
         {
             try
@@ -619,7 +633,7 @@ namespace CRM_MVC.Controllers
                     UserModulesBind usermodel = new UserModulesBind();
                     usermodel.deleteUserModules(AdminID);
 
-                    SaveRepeaterUserRolesItems(AdminID, RoleID, ModuleID);
+                    SaveRepeaterUserRolesItems(AdminID, RoleID, ModuleID ?? new List<int>());
 
 
                 }
@@ -634,6 +648,7 @@ namespace CRM_MVC.Controllers
             }
 
         }
+        [NonAction]
         public void SaveRepeaterUserRolesItems(int AdminID, int RoleID, List<int> ModuleID)
         {
 

@@ -19,11 +19,6 @@ namespace CRM_MVC.Controllers
             return View();
         }
 
-        /// <summary>
-        /// AllowAnonymous makes MVC skip the Authorize check below, so this page opens without
-        /// signing in.
-        /// </summary>
-        [AllowAnonymous]
         [Authorize]
         public ActionResult ViewAttendance()
         {

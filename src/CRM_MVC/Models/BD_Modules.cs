@@ -45,36 +45,38 @@ namespace CRM_MVC.Models
         {
             // Module fields come from the arguments, but CreatedBy, CreatedDate, ModifiedBy and
             // ModifiedDate come from this instance, so set those on the object before calling.
-            SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["Admin"].ConnectionString);
-            SqlCommand cmd = new SqlCommand("BD_Modules_Update", conn);
-            cmd.CommandType = CommandType.StoredProcedure;
-
-            cmd.Parameters.AddWithValue("@ModuleID", ModuleID);
-            cmd.Parameters.AddWithValue("@DomainID", DomainID);
-            cmd.Parameters.AddWithValue("@ParentModuleID", ParentModuleID);
-            cmd.Parameters.AddWithValue("@IconID", IconID);
-            cmd.Parameters.AddWithValue("@ModuleName", ModuleName);
-            cmd.Parameters.AddWithValue("@Url", Url);
-            cmd.Parameters.AddWithValue("@Status", Status);
-            cmd.Parameters.AddWithValue("@CreatedBy", CreatedBy);
-            cmd.Parameters.AddWithValue("@CreatedDate", CreatedDate);
-            cmd.Parameters.AddWithValue("@ModifiedBy", ModifiedBy);
-            cmd.Parameters.AddWithValue("@ModifiedDate", ModifiedDate);
-
-            conn.Open();
-            // ExecuteNonQuery returns -1 when the procedure runs with SET NOCOUNT ON, which this
-            // method reports as false even if the update ran.
-            int isUpdate = cmd.ExecuteNonQuery();
-            conn.Close();
-            // Any positive row count counts as success; 0 rows, such as for an unknown ModuleID,
-            // gives false.
-            if (isUpdate >= 1)
+            using (SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["Admin"].ConnectionString))
             {
-                return true;
-            }
-            else
-            {
-                return false;
+                SqlCommand cmd = new SqlCommand("BD_Modules_Update", conn);
+                cmd.CommandType = CommandType.StoredProcedure;
+
+                cmd.Parameters.AddWithValue("@ModuleID", ModuleID);
+                cmd.Parameters.AddWithValue("@DomainID", DomainID);
+                cmd.Parameters.AddWithValue("@ParentModuleID", ParentModuleID);
+                cmd.Parameters.AddWithValue("@IconID", IconID);
+                cmd.Parameters.AddWithValue("@ModuleName", ModuleName);
+                cmd.Parameters.AddWithValue("@Url", Url);
+                cmd.Parameters.AddWithValue("@Status", Status);
+                cmd.Parameters.AddWithValue("@CreatedBy", CreatedBy);
+                cmd.Parameters.AddWithValue("@CreatedDate", CreatedDate);
+                cmd.Parameters.AddWithValue("@ModifiedBy", ModifiedBy);
+                cmd.Parameters.AddWithValue("@ModifiedDate", ModifiedDate);
+
+                conn.Open();
+                // ExecuteNonQuery returns -1 when the procedure runs with SET NOCOUNT ON, which this
+                // method reports as false even if the update ran.
+                int isUpdate = cmd.ExecuteNonQuery();
+                conn.Close();
+                // Any positive row count counts as success; 0 rows, such as for an unknown ModuleID,
+                // gives false.
+                if (isUpdate >= 1)
+                {
+                    return true;
+                }
+                else
+                {
+                    return false;
+                }
             }
         }
 

@@ -18,25 +18,27 @@ namespace CRM_MVC.Models
         /// </summary>
         public int AddNewIcon(IconMaster master)
         {
-            SqlConnection cn = new SqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["Admin"].ConnectionString);
-            SqlCommand cmd = new SqlCommand("IconMaster_Insert", cn);
-            cmd.CommandType = CommandType.StoredProcedure;
-            cmd.Parameters.AddWithValue("@IconName", master.IconName);
-            cmd.Parameters.AddWithValue("@ClassName", master.ClassName);
-            cmd.Parameters.AddWithValue("@Status", master.Status);
-            cmd.Parameters.AddWithValue("@CreatedBy", master.CreatedBy);
-            cmd.Parameters.AddWithValue("@CreatedDate", master.CreatedDate);
-            cmd.Parameters.AddWithValue("@ModifiedBy", master.ModifiedBy);
-            cmd.Parameters.AddWithValue("@ModifiedDate", master.ModifiedDate);
-
-            cn.Open();
-            int i = Convert.ToInt32(cmd.ExecuteScalar());
-            cn.Close();
-            if (i >= 1)
+            using (SqlConnection cn = new SqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["Admin"].ConnectionString))
             {
-                return i;
+                SqlCommand cmd = new SqlCommand("IconMaster_Insert", cn);
+                cmd.CommandType = CommandType.StoredProcedure;
+                cmd.Parameters.AddWithValue("@IconName", master.IconName);
+                cmd.Parameters.AddWithValue("@ClassName", master.ClassName);
+                cmd.Parameters.AddWithValue("@Status", master.Status);
+                cmd.Parameters.AddWithValue("@CreatedBy", master.CreatedBy);
+                cmd.Parameters.AddWithValue("@CreatedDate", master.CreatedDate);
+                cmd.Parameters.AddWithValue("@ModifiedBy", master.ModifiedBy);
+                cmd.Parameters.AddWithValue("@ModifiedDate", master.ModifiedDate);
+
+                cn.Open();
+                int i = Convert.ToInt32(cmd.ExecuteScalar());
+                cn.Close();
+                if (i >= 1)
+                {
+                    return i;
+                }
+                return 0;
             }
-            return 0;
         }
         public List<IconMaster> GetIconMaster() 
 
@@ -119,25 +121,27 @@ namespace CRM_MVC.Models
         /// </summary>
         public int UpdateIconMaster(IconMaster icon)
         {
-            SqlConnection cn = new SqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["Admin"].ConnectionString);
-            SqlCommand cmd = new SqlCommand("IconMaster_Update", cn);
-            cmd.CommandType = CommandType.StoredProcedure;
-            cmd.Parameters.AddWithValue("@IconID", icon.IconID);
-            cmd.Parameters.AddWithValue("@IconName", icon.IconName);
-            cmd.Parameters.AddWithValue("@ClassName", icon.ClassName);
-            cmd.Parameters.AddWithValue("@Status", icon.Status);
-            cmd.Parameters.AddWithValue("@CreatedBy", icon.CreatedBy);
-            cmd.Parameters.AddWithValue("@CreatedDate", icon.CreatedDate);
-            cmd.Parameters.AddWithValue("@ModifiedBy", icon.ModifiedBy);
-            cmd.Parameters.AddWithValue("@ModifiedDate", icon.ModifiedDate);
-            cn.Open();
-            int i = Convert.ToInt32(cmd.ExecuteScalar());
-            cn.Close();
-            if (i >= 1)
+            using (SqlConnection cn = new SqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["Admin"].ConnectionString))
             {
-                return i;
+                SqlCommand cmd = new SqlCommand("IconMaster_Update", cn);
+                cmd.CommandType = CommandType.StoredProcedure;
+                cmd.Parameters.AddWithValue("@IconID", icon.IconID);
+                cmd.Parameters.AddWithValue("@IconName", icon.IconName);
+                cmd.Parameters.AddWithValue("@ClassName", icon.ClassName);
+                cmd.Parameters.AddWithValue("@Status", icon.Status);
+                cmd.Parameters.AddWithValue("@CreatedBy", icon.CreatedBy);
+                cmd.Parameters.AddWithValue("@CreatedDate", icon.CreatedDate);
+                cmd.Parameters.AddWithValue("@ModifiedBy", icon.ModifiedBy);
+                cmd.Parameters.AddWithValue("@ModifiedDate", icon.ModifiedDate);
+                cn.Open();
+                int i = Convert.ToInt32(cmd.ExecuteScalar());
+                cn.Close();
+                if (i >= 1)
+                {
+                    return i;
+                }
+                return 0;
             }
-            return 0;
         }
         /// <summary>
         /// True only when at least one row is reported affected. SET NOCOUNT ON in the procedure

@@ -19,19 +19,21 @@ namespace CRM_MVC.Models
         /// </summary>
         public int AddNewRole(BD_Roles roles)
         {
-            SqlConnection cn = new SqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["Admin"].ConnectionString);
-            SqlCommand cmd = new SqlCommand("BD_Roles_Insert", cn);
-            cmd.CommandType = CommandType.StoredProcedure;
-            cmd.Parameters.AddWithValue("@Title", roles.Title);
-            cmd.Parameters.AddWithValue("@Status", roles.Status);
-            cn.Open();
-            int i = Convert.ToInt32(cmd.ExecuteScalar());
-            cn.Close();
-            if (i >= 1)
+            using (SqlConnection cn = new SqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["Admin"].ConnectionString))
             {
-                return i;
+                SqlCommand cmd = new SqlCommand("BD_Roles_Insert", cn);
+                cmd.CommandType = CommandType.StoredProcedure;
+                cmd.Parameters.AddWithValue("@Title", roles.Title);
+                cmd.Parameters.AddWithValue("@Status", roles.Status);
+                cn.Open();
+                int i = Convert.ToInt32(cmd.ExecuteScalar());
+                cn.Close();
+                if (i >= 1)
+                {
+                    return i;
+                }
+                return 0;
             }
-            return 0;
         }
         /// <summary>
         /// Status must come back as exactly one character. Convert.ToChar throws FormatException on
@@ -99,22 +101,24 @@ namespace CRM_MVC.Models
         /// </summary>
         public bool UpdateRole(BD_Roles roles)
         {
-            SqlConnection cn = new SqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["Admin"].ConnectionString);
-            SqlCommand cmd = new SqlCommand("BD_Roles_Update", cn);
-            cmd.CommandType = CommandType.StoredProcedure;
-            cmd.Parameters.AddWithValue("@RoleID", roles.RoleID);
-            cmd.Parameters.AddWithValue("@Title", roles.Title);
-            cmd.Parameters.AddWithValue("@Status", roles.Status);
-            
-            cn.Open();
-            int i = cmd.ExecuteNonQuery();
-            cn.Close();
-            if (i >= 1)
+            using (SqlConnection cn = new SqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["Admin"].ConnectionString))
             {
-                return true;
-            }
+                SqlCommand cmd = new SqlCommand("BD_Roles_Update", cn);
+                cmd.CommandType = CommandType.StoredProcedure;
+                cmd.Parameters.AddWithValue("@RoleID", roles.RoleID);
+                cmd.Parameters.AddWithValue("@Title", roles.Title);
+                cmd.Parameters.AddWithValue("@Status", roles.Status);
+            
+                cn.Open();
+                int i = cmd.ExecuteNonQuery();
+                cn.Close();
+                if (i >= 1)
+                {
+                    return true;
+                }
 
-            return false;
+                return false;
+            }
         }
         /// <summary>
         /// Follows the same row-count rule as UpdateRole. The procedure name does not use the

@@ -32,39 +32,43 @@ namespace CRM_MVC.Models
         }
         public string GetUserID_By_UserName(String UserName)
         {
-            SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["Admin"].ConnectionString);
-            SqlCommand cmd = new SqlCommand("Usp_UserIDbyUserName", con);
-            cmd.CommandType = CommandType.StoredProcedure;
-
-            cmd.Parameters.AddWithValue("@UserName", UserName);
-
-            con.Open();
-            int success = Convert.ToInt32(cmd.ExecuteScalar());
-            con.Close();
-            if (success > 0)
+            using (SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["Admin"].ConnectionString))
             {
-                return success.ToString();
-            }
-            else
-            {
-                return "0";
-            }
+                SqlCommand cmd = new SqlCommand("Usp_UserIDbyUserName", con);
+                cmd.CommandType = CommandType.StoredProcedure;
+
+                cmd.Parameters.AddWithValue("@UserName", UserName);
+
+                con.Open();
+                int success = Convert.ToInt32(cmd.ExecuteScalar());
+                con.Close();
+                if (success > 0)
+                {
+                    return success.ToString();
+                }
+                else
+                {
+                    return "0";
+                }
 
 
+            }
         }
 
         public string GetUserID_By_IsActive(String UserName)
         {
 
-            SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["Admin"].ConnectionString);
-            SqlCommand cmd = new SqlCommand("Usp_UserID_By_IsActive", con);
-            cmd.CommandType = CommandType.StoredProcedure;
+            using (SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["Admin"].ConnectionString))
+            {
+                SqlCommand cmd = new SqlCommand("Usp_UserID_By_IsActive", con);
+                cmd.CommandType = CommandType.StoredProcedure;
 
-            cmd.Parameters.AddWithValue("@UserName", UserName);
+                cmd.Parameters.AddWithValue("@UserName", UserName);
 
-            con.Open();
-            string success = Convert.ToString(cmd.ExecuteScalar());
-            return success;
+                con.Open();
+                string success = Convert.ToString(cmd.ExecuteScalar());
+                return success;
+            }
         }
 
         public List<UserModules> LoadPagePermissions(int AdminID)
@@ -210,46 +214,48 @@ namespace CRM_MVC.Models
             url = ConfigurationManager.AppSettings["GeoIpUrl"] + publicIP + "";
             _GetCity.GetGeoCity(url);
 
-            SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["Admin"].ConnectionString);
-            SqlCommand cmd = new SqlCommand("AdminLogin_Insert", con);
-            cmd.CommandType = CommandType.StoredProcedure;
-            cmd.Parameters.AddWithValue("@UserName", admin.UserName);
-            cmd.Parameters.AddWithValue("@Password", admin.Password);
-            cmd.Parameters.AddWithValue("@FirstName", admin.FirstName);
-            cmd.Parameters.AddWithValue("@LastName", admin.LastName);
-            cmd.Parameters.AddWithValue("@EmployeeCode", admin.EmployeeCode);
-            cmd.Parameters.AddWithValue("@Email", admin.Email);
-            cmd.Parameters.AddWithValue("@DOB", admin.DOB);
-            cmd.Parameters.AddWithValue("@Gender", admin.Gender);
-            cmd.Parameters.AddWithValue("@DOJ", admin.DOJ);
-            cmd.Parameters.AddWithValue("@Address1", admin.Address1);
-            cmd.Parameters.AddWithValue("@Address2", admin.Address2);
-            cmd.Parameters.AddWithValue("@City", admin.City);
-            cmd.Parameters.AddWithValue("@State", admin.State);
-            cmd.Parameters.AddWithValue("@Country", admin.Country);
-            cmd.Parameters.AddWithValue("@PinCode", admin.PinCode);
-            cmd.Parameters.AddWithValue("@MobileNo", admin.MobileNo);
-            cmd.Parameters.AddWithValue("@IsAdmin", admin.IsAdmin);
-            cmd.Parameters.AddWithValue("@IsActive", admin.IsActive);
-            cmd.Parameters.AddWithValue("@CreatedBy", adminID);
-            cmd.Parameters.AddWithValue("@CreatedDate", admin.CreatedDate);
-            cmd.Parameters.AddWithValue("@ModifiedBy", adminID);
-            cmd.Parameters.AddWithValue("@ModifiedDate", admin.ModifiedDate);
-            cmd.Parameters.AddWithValue("@LastAccessDate", admin.LastAccessDate);
-            cmd.Parameters.AddWithValue("@LastVisitIP", publicIP);
-            cmd.Parameters.AddWithValue("@LastVisitLocation", _GetCity.City);
-
-
-            con.Open();
-            int success = Convert.ToInt32(cmd.ExecuteScalar());
-            con.Close();
-
-            if (success > 0)
+            using (SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["Admin"].ConnectionString))
             {
-                return success;
-            }
+                SqlCommand cmd = new SqlCommand("AdminLogin_Insert", con);
+                cmd.CommandType = CommandType.StoredProcedure;
+                cmd.Parameters.AddWithValue("@UserName", admin.UserName);
+                cmd.Parameters.AddWithValue("@Password", admin.Password);
+                cmd.Parameters.AddWithValue("@FirstName", admin.FirstName);
+                cmd.Parameters.AddWithValue("@LastName", admin.LastName);
+                cmd.Parameters.AddWithValue("@EmployeeCode", admin.EmployeeCode);
+                cmd.Parameters.AddWithValue("@Email", admin.Email);
+                cmd.Parameters.AddWithValue("@DOB", admin.DOB);
+                cmd.Parameters.AddWithValue("@Gender", admin.Gender);
+                cmd.Parameters.AddWithValue("@DOJ", admin.DOJ);
+                cmd.Parameters.AddWithValue("@Address1", admin.Address1);
+                cmd.Parameters.AddWithValue("@Address2", admin.Address2);
+                cmd.Parameters.AddWithValue("@City", admin.City);
+                cmd.Parameters.AddWithValue("@State", admin.State);
+                cmd.Parameters.AddWithValue("@Country", admin.Country);
+                cmd.Parameters.AddWithValue("@PinCode", admin.PinCode);
+                cmd.Parameters.AddWithValue("@MobileNo", admin.MobileNo);
+                cmd.Parameters.AddWithValue("@IsAdmin", admin.IsAdmin);
+                cmd.Parameters.AddWithValue("@IsActive", admin.IsActive);
+                cmd.Parameters.AddWithValue("@CreatedBy", adminID);
+                cmd.Parameters.AddWithValue("@CreatedDate", admin.CreatedDate);
+                cmd.Parameters.AddWithValue("@ModifiedBy", adminID);
+                cmd.Parameters.AddWithValue("@ModifiedDate", admin.ModifiedDate);
+                cmd.Parameters.AddWithValue("@LastAccessDate", admin.LastAccessDate);
+                cmd.Parameters.AddWithValue("@LastVisitIP", publicIP);
+                cmd.Parameters.AddWithValue("@LastVisitLocation", _GetCity.City);
 
-            return 0;
+
+                con.Open();
+                int success = Convert.ToInt32(cmd.ExecuteScalar());
+                con.Close();
+
+                if (success > 0)
+                {
+                    return success;
+                }
+
+                return 0;
+            }
         }
 
         public List<AdminLogin> GetUser()
@@ -351,44 +357,46 @@ namespace CRM_MVC.Models
             _GetCity.GetGeoCity(url);
 
 
-            SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["Admin"].ConnectionString);
-            SqlCommand cmd = new SqlCommand("UserMaster_Update", con);
-            cmd.CommandType = CommandType.StoredProcedure;
-            cmd.Parameters.AddWithValue("@AdminID", admin.AdminID);
-            cmd.Parameters.AddWithValue("@UserName", admin.UserName);
-            cmd.Parameters.AddWithValue("@FirstName", admin.FirstName);
-            cmd.Parameters.AddWithValue("@LastName", admin.LastName);
-            cmd.Parameters.AddWithValue("@EmployeeCode", admin.EmployeeCode);
-            cmd.Parameters.AddWithValue("@Email", admin.Email);
-            cmd.Parameters.AddWithValue("@DOB", admin.DOB);
-            cmd.Parameters.AddWithValue("@Gender", admin.Gender);
-            cmd.Parameters.AddWithValue("@DOJ", admin.DOJ);
-            cmd.Parameters.AddWithValue("@Address1", admin.Address1);
-            cmd.Parameters.AddWithValue("@Address2", admin.Address2);
-            cmd.Parameters.AddWithValue("@City", admin.City);
-            cmd.Parameters.AddWithValue("@State", admin.State);
-            cmd.Parameters.AddWithValue("@Country", admin.Country);
-            cmd.Parameters.AddWithValue("@PinCode", admin.PinCode);
-            cmd.Parameters.AddWithValue("@MobileNo", admin.MobileNo);
-            cmd.Parameters.AddWithValue("@IsAdmin", admin.IsAdmin);
-            cmd.Parameters.AddWithValue("@IsActive", admin.IsActive);
-            cmd.Parameters.AddWithValue("@CreatedBy", admin.CreatedBy);
-            cmd.Parameters.AddWithValue("@CreatedDate", admin.CreatedDate);
-            cmd.Parameters.AddWithValue("@ModifiedBy", admin.ModifiedBy);
-            cmd.Parameters.AddWithValue("@ModifiedDate", admin.ModifiedDate);
-            cmd.Parameters.AddWithValue("@LastAccessDate", admin.LastAccessDate);
-            cmd.Parameters.AddWithValue("@LastVisitIP", publicIP);
-            cmd.Parameters.AddWithValue("@LastVisitLocation", _GetCity.City);
-
-            con.Open();
-            int success = cmd.ExecuteNonQuery();
-            con.Close();
-            if (success > 0)
+            using (SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["Admin"].ConnectionString))
             {
-                return true;
+                SqlCommand cmd = new SqlCommand("UserMaster_Update", con);
+                cmd.CommandType = CommandType.StoredProcedure;
+                cmd.Parameters.AddWithValue("@AdminID", admin.AdminID);
+                cmd.Parameters.AddWithValue("@UserName", admin.UserName);
+                cmd.Parameters.AddWithValue("@FirstName", admin.FirstName);
+                cmd.Parameters.AddWithValue("@LastName", admin.LastName);
+                cmd.Parameters.AddWithValue("@EmployeeCode", admin.EmployeeCode);
+                cmd.Parameters.AddWithValue("@Email", admin.Email);
+                cmd.Parameters.AddWithValue("@DOB", admin.DOB);
+                cmd.Parameters.AddWithValue("@Gender", admin.Gender);
+                cmd.Parameters.AddWithValue("@DOJ", admin.DOJ);
+                cmd.Parameters.AddWithValue("@Address1", admin.Address1);
+                cmd.Parameters.AddWithValue("@Address2", admin.Address2);
+                cmd.Parameters.AddWithValue("@City", admin.City);
+                cmd.Parameters.AddWithValue("@State", admin.State);
+                cmd.Parameters.AddWithValue("@Country", admin.Country);
+                cmd.Parameters.AddWithValue("@PinCode", admin.PinCode);
+                cmd.Parameters.AddWithValue("@MobileNo", admin.MobileNo);
+                cmd.Parameters.AddWithValue("@IsAdmin", admin.IsAdmin);
+                cmd.Parameters.AddWithValue("@IsActive", admin.IsActive);
+                cmd.Parameters.AddWithValue("@CreatedBy", admin.CreatedBy);
+                cmd.Parameters.AddWithValue("@CreatedDate", admin.CreatedDate);
+                cmd.Parameters.AddWithValue("@ModifiedBy", admin.ModifiedBy);
+                cmd.Parameters.AddWithValue("@ModifiedDate", admin.ModifiedDate);
+                cmd.Parameters.AddWithValue("@LastAccessDate", admin.LastAccessDate);
+                cmd.Parameters.AddWithValue("@LastVisitIP", publicIP);
+                cmd.Parameters.AddWithValue("@LastVisitLocation", _GetCity.City);
+
+                con.Open();
+                int success = cmd.ExecuteNonQuery();
+                con.Close();
+                if (success > 0)
+                {
+                    return true;
+                }
+                else
+                    return false;
             }
-            else
-                return false;
         }
 
         public bool DeleteUserMaster(int AdminID)

@@ -153,25 +153,27 @@ namespace CRM_MVC.Models
         /// </summary>
         public bool UpdateDomain(Domain icon)
         {
-            SqlConnection cn = new SqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["Admin"].ConnectionString);
-            SqlCommand cmd = new SqlCommand("DomainMaster_Update", cn);
-            cmd.CommandType = CommandType.StoredProcedure;
-            cmd.Parameters.AddWithValue("@DomainID", icon.DomainID);
-            cmd.Parameters.AddWithValue("@DomainCode", icon.DomainCode);
-            cmd.Parameters.AddWithValue("@DomainName", icon.DomainName);
-            cmd.Parameters.AddWithValue("@CreatedBy", icon.CreatedBy);
-            cmd.Parameters.AddWithValue("@CreatedDate", icon.CreatedDate);
-            cmd.Parameters.AddWithValue("@ModifiedBy", icon.ModifiedBy);
-            cmd.Parameters.AddWithValue("@ModifiedDate", icon.ModifiedDate);
-            cn.Open();
-            int i = cmd.ExecuteNonQuery();
-            cn.Close();
-            if (i >= 1)
+            using (SqlConnection cn = new SqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["Admin"].ConnectionString))
             {
-                return true;
-            }
+                SqlCommand cmd = new SqlCommand("DomainMaster_Update", cn);
+                cmd.CommandType = CommandType.StoredProcedure;
+                cmd.Parameters.AddWithValue("@DomainID", icon.DomainID);
+                cmd.Parameters.AddWithValue("@DomainCode", icon.DomainCode);
+                cmd.Parameters.AddWithValue("@DomainName", icon.DomainName);
+                cmd.Parameters.AddWithValue("@CreatedBy", icon.CreatedBy);
+                cmd.Parameters.AddWithValue("@CreatedDate", icon.CreatedDate);
+                cmd.Parameters.AddWithValue("@ModifiedBy", icon.ModifiedBy);
+                cmd.Parameters.AddWithValue("@ModifiedDate", icon.ModifiedDate);
+                cn.Open();
+                int i = cmd.ExecuteNonQuery();
+                cn.Close();
+                if (i >= 1)
+                {
+                    return true;
+                }
 
-            return false;
+                return false;
+            }
         }
         public bool DeleteDomain(int DomainID)
         {

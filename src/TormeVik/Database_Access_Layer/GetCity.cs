@@ -68,7 +68,6 @@ namespace TormeVik.Database_Access_Layer
                 xtr = new XmlTextReader(response.GetResponseStream());
 
                 xd.Load(xtr);
-                response.Close();
 
                 XmlElement elem = xd.DocumentElement;
                 XmlNodeList nodelistc;
@@ -109,6 +108,13 @@ namespace TormeVik.Database_Access_Layer
 
 
             }
+            finally
+            {
+                if (response != null)
+                {
+                    response.Close();
+                }
+            }
 
 
         }
@@ -116,7 +122,7 @@ namespace TormeVik.Database_Access_Layer
 
         public string ReplaceReservedChars(string strValue)
         {
-            char[] reservedChars = new char[] { '/', ':', '*', '?', '\"', '<', '>', '|', '!', '@', '#', '$', '%', '^', '&', '(', ')', '{', '}', '[', ']', '\\', ';', '.', '+', '-', '_', '=', '~', '`' };
+            char[] reservedChars = new char[] { '/', ':', '*', '?', '\"', '<', '>', '|', '!', '@', '#', '$', '%', '^', '&', '(', ')', '{', '}', '[', ']', '\\', ';', '+', '_', '=', '~', '`' };
             foreach (char c in reservedChars)
             {
                 strValue = strValue.Replace(c.ToString(), String.Empty);

@@ -54,7 +54,6 @@ namespace TormeVik.Database_Access_Layer
                 xtr = new XmlTextReader(response.GetResponseStream());
 
                 xd.Load(xtr);
-                response.Close();
 
                 XmlElement elem = xd.DocumentElement;
                 XmlNodeList nodelistln = elem.SelectNodes("//query/lat");
@@ -79,6 +78,13 @@ namespace TormeVik.Database_Access_Layer
             {
 
 
+            }
+            finally
+            {
+                if (response != null)
+                {
+                    response.Close();
+                }
             }
 
 
