@@ -9,11 +9,9 @@ namespace TormeVik.Database_Access_Layer
 {
     public class GetCity
     {
-        string Location = string.Empty;
         string city = String.Empty;
         string state = String.Empty;
         string country = String.Empty;
-        string trim = String.Empty;
 
         public string City
         {
@@ -75,9 +73,7 @@ namespace TormeVik.Database_Access_Layer
                 foreach (XmlNode node in nodelists)
                 {
 
-                    Location = Convert.ToString(node.InnerXml);
-
-                    state = ReplaceReservedChars(Location);
+                    state = ReplaceReservedChars(node.InnerXml);
                 }
 
 
@@ -85,9 +81,7 @@ namespace TormeVik.Database_Access_Layer
                 foreach (XmlNode node in nodelists)
                 {
 
-                    string Location = Convert.ToString(node.InnerXml);
-
-                    city = ReplaceReservedChars(Location);
+                    city = ReplaceReservedChars(node.InnerXml);
                 }
 
 
@@ -95,9 +89,7 @@ namespace TormeVik.Database_Access_Layer
                 foreach (XmlNode node in nodelistc)
                 {
 
-                    string Location = Convert.ToString(node.InnerXml);
-
-                    country = ReplaceReservedChars(Location);
+                    country = ReplaceReservedChars(node.InnerXml);
                 }
 
 

@@ -56,21 +56,18 @@ namespace TormeVik.Database_Access_Layer
                 xd.Load(xtr);
 
                 XmlElement elem = xd.DocumentElement;
-                XmlNodeList nodelistln = elem.SelectNodes("//query/lat");
-                foreach (XmlNode node in nodelistln)
+                XmlNodeList nodelistlat = elem.SelectNodes("//query/lat");
+                foreach (XmlNode node in nodelistlat)
                 {
-                    string longt = Convert.ToString(node.InnerXml);
-
-                    Latitude = ReplaceReservedChars(longt);
+                    Latitude = ReplaceReservedChars(node.InnerXml);
                 }
 
 
-                XmlNodeList nodelistlt = elem.SelectNodes("//query/lon");
-                foreach (XmlNode node in nodelistlt)
+                XmlNodeList nodelistlon = elem.SelectNodes("//query/lon");
+                foreach (XmlNode node in nodelistlon)
                 {
 
-                    string latt = Convert.ToString(node.InnerXml);
-                    Longitude = ReplaceReservedChars(latt);
+                    Longitude = ReplaceReservedChars(node.InnerXml);
                 }
 
             }
