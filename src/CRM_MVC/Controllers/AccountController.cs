@@ -42,7 +42,7 @@ namespace CRM_MVC.Controllers
                 bool loginAuthentication = checkuser.checkUserDetails(login);
 
                 string Admin_ID = GetUserID_By_UserName(login.UserName);
-                string IsActive = GetUserID_By_IsActive(login.UserName);
+                string IsActive = GetIsActive_By_UserName(login.UserName);
 
                 if (loginAuthentication)
                 {
@@ -128,7 +128,7 @@ namespace CRM_MVC.Controllers
         public ActionResult EditUser(int AdminID)
         {
             AddNewUser user = new AddNewUser();
-            var editUser = user.GetEditUser(AdminID).Find(Emp => Emp.AdminID == AdminID);
+            var editUser = user.GetEditUser(AdminID).Find(u => u.AdminID == AdminID);
             return View(editUser);
         }
 
@@ -139,8 +139,8 @@ namespace CRM_MVC.Controllers
         {
             try
             {
-                AddNewUser emp = new AddNewUser();
-                var response = emp.UpdateUser(admin);
+                AddNewUser user = new AddNewUser();
+                var response = user.UpdateUser(admin);
                 if (response)
                 {
                     return RedirectToAction("ViewUser", "Account");
@@ -216,9 +216,9 @@ namespace CRM_MVC.Controllers
         }
         public ActionResult EditRoles(int RoleID)
         {
-            RoleInsert model = new RoleInsert();
-            var employee = model.GetEditRole(RoleID).Find(Emp => Emp.RoleID == RoleID);
-            return View(employee);
+            RoleInsert role = new RoleInsert();
+            var editRole = role.GetEditRole(RoleID).Find(r => r.RoleID == RoleID);
+            return View(editRole);
         }
 
         [HttpPost]
@@ -230,8 +230,8 @@ namespace CRM_MVC.Controllers
             {
                 if (ModelState.IsValid)
                 {
-                    RoleInsert emp = new RoleInsert();
-                    var success = emp.UpdateRole(roles);
+                    RoleInsert role = new RoleInsert();
+                    var success = role.UpdateRole(roles);
                     if (success)
                     {
                         return RedirectToAction("ViewRoles", "Account");
@@ -310,9 +310,9 @@ namespace CRM_MVC.Controllers
         }
         public ActionResult EditIconMaster(int IconID)
         {
-            IconmasterInsert model = new IconmasterInsert();
-            var employee = model.GetEditIconMaster(IconID).Find(Emp => Emp.IconID == IconID);
-            return View(employee);
+            IconmasterInsert icon = new IconmasterInsert();
+            var editIcon = icon.GetEditIconMaster(IconID).Find(i => i.IconID == IconID);
+            return View(editIcon);
         }
 
         [HttpPost]
@@ -405,10 +405,10 @@ namespace CRM_MVC.Controllers
         }
         public ActionResult EditDomain(int DomainID)
         {
-            userType model = new userType();
-            var employee = model.GetEditDomain(DomainID).Find(Emp => Emp.DomainID == DomainID);
+            userType userType = new userType();
+            var editDomain = userType.GetEditDomain(DomainID).Find(d => d.DomainID == DomainID);
 
-            return View(employee);
+            return View(editDomain);
         }
 
         [HttpPost]
@@ -420,8 +420,8 @@ namespace CRM_MVC.Controllers
             {
                 if (ModelState.IsValid)
                 {
-                    userType emp = new userType();
-                    emp.UpdateDomain(master);
+                    userType userType = new userType();
+                    userType.UpdateDomain(master);
                 }
                 return RedirectToAction("ViewDomain", "Account");
             }
@@ -439,8 +439,8 @@ namespace CRM_MVC.Controllers
             {
                 if (ModelState.IsValid)
                 {
-                    userType emp = new userType();
-                    emp.DeleteDomain(DomainID);
+                    userType userType = new userType();
+                    userType.DeleteDomain(DomainID);
                 }
                 return Json(new { status = true, Message = "Deleted successfully" }, JsonRequestBehavior.AllowGet);
             }
@@ -456,7 +456,7 @@ namespace CRM_MVC.Controllers
         public ActionResult AddModules()
         {
             Domain_Bind();
-            Icon_BInd();
+            Icon_Bind();
 
 
 
@@ -481,12 +481,12 @@ namespace CRM_MVC.Controllers
         public ActionResult AddModules(BD_Modules modules)
         {
             Domain_Bind();
-            Icon_BInd();
-            userType con = new userType();
+            Icon_Bind();
+            userType userType = new userType();
             if (ModelState.IsValid)
             {
 
-                int ModuleId = con.AddModules(modules);
+                int ModuleId = userType.AddModules(modules);
                 SiteRoleModules item = new SiteRoleModules();
                 item.ModuleID = ModuleId;
                 string ids = selectRepeaterItems(modules.roles ?? new List<RoleModel>());
@@ -495,8 +495,7 @@ namespace CRM_MVC.Controllers
                     string[] values = ids.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                     foreach (string d in values)
                     {
-                        string val = d;
-                        item.RoleID = Convert.ToInt32(val);
+                        item.RoleID = Convert.ToInt32(d);
                         if (item.AddSiteRoleModules())
                         {
 
@@ -522,15 +521,15 @@ namespace CRM_MVC.Controllers
             userType user = new userType();
 
             List<ViewRoleModules> list = user.GetRoleModulesViews();
-            List<ViewRoleModules> mymdules;
+            List<ViewRoleModules> moduleRoles;
             List<ViewRoleModules> myitems = new List<ViewRoleModules>();
 
             foreach (ViewRoleModules item in list)
             {
-                mymdules = user.GetSiteRoleModulesViews(item.ModuleID);
-                foreach (ViewRoleModules an in mymdules)
+                moduleRoles = user.GetSiteRoleModulesViews(item.ModuleID);
+                foreach (ViewRoleModules role in moduleRoles)
                 {
-                    myitems.Add(new ViewRoleModules { RoleName = an.RoleName, ModuleID = an.ModuleID });
+                    myitems.Add(new ViewRoleModules { RoleName = role.RoleName, ModuleID = role.ModuleID });
                 }
             }
             var result = new { list, myitems };
@@ -542,18 +541,18 @@ namespace CRM_MVC.Controllers
             EditDomain_Bind();
 
             userType user = new userType();
-            var module = user.GetEditRoleModulesViews(id).Find(Emp => Emp.ModuleID == id);
+            var module = user.GetEditRoleModulesViews(id).Find(m => m.ModuleID == id);
             int DomainID = module.DomainID;
-            AccountContext ac = new AccountContext();
-            string selectedDomain = ac.domain.Where(sub => sub.DomainID == DomainID).Select(sub => sub.DomainID.ToString()).First();
-            ViewBag.DomainID = new SelectList(ac.domain, "DomainID", "DomainName", selectedDomain);
+            AccountContext domainContext = new AccountContext();
+            string selectedDomain = domainContext.domain.Where(sub => sub.DomainID == DomainID).Select(sub => sub.DomainID.ToString()).First();
+            ViewBag.DomainID = new SelectList(domainContext.domain, "DomainID", "DomainName", selectedDomain);
 
 
-            AccountContext ob = new AccountContext();
+            AccountContext iconContext = new AccountContext();
             int iconID = module.IconID;
-            string selectedIcon = ob.iconMaster.Where(sub => sub.IconID == iconID).Select(sub => sub.IconID.ToString()).First();
+            string selectedIcon = iconContext.iconMaster.Where(sub => sub.IconID == iconID).Select(sub => sub.IconID.ToString()).First();
 
-            ViewBag.IconID = new SelectList(ob.iconMaster, "IconID", "IconName", selectedIcon);
+            ViewBag.IconID = new SelectList(iconContext.iconMaster, "IconID", "IconName", selectedIcon);
 
             return View(module);
         }
@@ -563,20 +562,20 @@ namespace CRM_MVC.Controllers
         public ActionResult UpdateModules(int ModuleID, int DomainID, int ParentModuleID, int IconID, string ModuleName,
             string Url, string Status, List<int> RoleID)
         {
-            #region Delete User Module
+            #region Delete Site Role Modules
             userType delete = new userType();
             delete.deleteSiteRoleModules(ModuleID);
-            #endregion Delete User Module
-            BD_Modules emp = new BD_Modules();
-            emp.UpdateModules(ModuleID, DomainID, ParentModuleID, IconID, ModuleName,
+            #endregion Delete Site Role Modules
+            BD_Modules module = new BD_Modules();
+            module.UpdateModules(ModuleID, DomainID, ParentModuleID, IconID, ModuleName,
             Url, Status);
-            UpdateRepeaterUserModulesItems(ModuleID, RoleID ?? new List<int>());
+            UpdateRepeaterSiteRoleModulesItems(ModuleID, RoleID ?? new List<int>());
 
             return Json(new { status = true, Message = "Added successfully" }, JsonRequestBehavior.AllowGet);
 
         }
         [NonAction]
-        public void UpdateRepeaterUserModulesItems(int ModuleID, List<int> RoleID)
+        public void UpdateRepeaterSiteRoleModulesItems(int ModuleID, List<int> RoleID)
         {
 
             for (int i = 0; i < RoleID.Count; i++)
@@ -601,7 +600,7 @@ namespace CRM_MVC.Controllers
                 if (ModelState.IsValid)
                 {
                     userType delete = new userType();
-                    delete.DeleteModuleModule(ModuleID);
+                    delete.DeleteModule(ModuleID);
                 }
                 return Json(new { status = true, Message = "updated successfully" }, JsonRequestBehavior.AllowGet);
             }
@@ -684,8 +683,6 @@ namespace CRM_MVC.Controllers
             {
                 roles.Add(new RoleModel { RoleName = r["Title"].ToString(), RoleID = Convert.ToInt32(r["RoleID"]) });
             }
-            BD_Modules bd_Modules = new BD_Modules();
-            bd_Modules.roles = roles;
 
             var result = new { roles };
             return Json(result, JsonRequestBehavior.AllowGet);
@@ -697,9 +694,6 @@ namespace CRM_MVC.Controllers
         {
             Rolelist rolelist = new Rolelist();
             List<RoleModel> roles = rolelist.GetModules_Roles(ModuleID);
-
-            BD_Modules bd_Modules = new BD_Modules();
-            bd_Modules.roles = roles;
 
             var result = new { roles };
 
@@ -735,11 +729,11 @@ namespace CRM_MVC.Controllers
         {
 
             checkusername check = new checkusername();
-            int resultt = check.CheckUserNameAvailability(UserName);
-            if (resultt != 0)
+            int count = check.CheckUserNameAvailability(UserName);
+            if (count != 0)
             {
 
-                var result = new { count = resultt };
+                var result = new { count };
                 return Json(result);
             }
 
@@ -752,72 +746,72 @@ namespace CRM_MVC.Controllers
         {
             DomainBind domain = new DomainBind();
             DataSet ds = domain.Domain_Bind();
-            List<SelectListItem> firstModelList = new List<SelectListItem>();
+            List<SelectListItem> domains = new List<SelectListItem>();
             foreach (DataRow r in ds.Tables[0].Rows)
             {
-                firstModelList.Add(new SelectListItem { Text = r["DomainName"].ToString(), Value = r["DomainID"].ToString() });
+                domains.Add(new SelectListItem { Text = r["DomainName"].ToString(), Value = r["DomainID"].ToString() });
             }
-            ViewBag.DomainID = firstModelList;
+            ViewBag.DomainID = domains;
         }
 
         public void EditDomain_Bind()
         {
             DomainBind domain = new DomainBind();
             DataSet ds = domain.Domain_Bind();
-            List<SelectListItem> firstModelList = new List<SelectListItem>();
+            List<SelectListItem> domains = new List<SelectListItem>();
             foreach (DataRow r in ds.Tables[0].Rows)
             {
-                firstModelList.Add(new SelectListItem { Text = r["DomainName"].ToString(), Value = r["DomainID"].ToString() });
+                domains.Add(new SelectListItem { Text = r["DomainName"].ToString(), Value = r["DomainID"].ToString() });
             }
-            ViewBag.DomainID = firstModelList;
+            ViewBag.DomainID = domains;
         }
         public JsonResult EditParentModule_Bind(string DomainID,string ParentModuleID)
         {
             DomainBind domain = new DomainBind();
             DataSet ds = domain.EditParentModule_Bind(DomainID, ParentModuleID);
-            List<SelectListItem> firstModelList = new List<SelectListItem>();
+            List<SelectListItem> parentModules = new List<SelectListItem>();
             foreach (DataRow r in ds.Tables[0].Rows)
             {
-                firstModelList.Add(new SelectListItem { Text = r["Submodule1"].ToString(), Value = r["ParentModuleID"].ToString() });
+                parentModules.Add(new SelectListItem { Text = r["Submodule1"].ToString(), Value = r["ParentModuleID"].ToString() });
             }
-            return Json(firstModelList, JsonRequestBehavior.AllowGet);
+            return Json(parentModules, JsonRequestBehavior.AllowGet);
         }
 
         public JsonResult ParentModule_Bind(string DomainID)
         {
             ParentModule parent = new ParentModule();
             DataSet ds = parent.ParentModule_Bind(DomainID);
-            List<SelectListItem> firstModelList = new List<SelectListItem>();
+            List<SelectListItem> parentModules = new List<SelectListItem>();
             foreach (DataRow r in ds.Tables[0].Rows)
             {
-                firstModelList.Add(new SelectListItem { Text = r["ModuleName"].ToString(), Value = r["ModuleID"].ToString() });
+                parentModules.Add(new SelectListItem { Text = r["ModuleName"].ToString(), Value = r["ModuleID"].ToString() });
             }
-            return Json(firstModelList, JsonRequestBehavior.AllowGet);
+            return Json(parentModules, JsonRequestBehavior.AllowGet);
         }
 
 
-        public void Icon_BInd()
+        public void Icon_Bind()
         {
             ParentModule parent = new ParentModule();
             DataSet ds = parent.Get_Icon();
-            List<SelectListItem> firstModelList = new List<SelectListItem>();
+            List<SelectListItem> icons = new List<SelectListItem>();
             foreach (DataRow r in ds.Tables[0].Rows)
             {
-                firstModelList.Add(new SelectListItem { Text = r["IconName"].ToString(), Value = r["IconID"].ToString() });
+                icons.Add(new SelectListItem { Text = r["IconName"].ToString(), Value = r["IconID"].ToString() });
             }
-            ViewBag.IconID = firstModelList;
+            ViewBag.IconID = icons;
         }
 
         public void Admin_Bind()
         {
             AdminBind adminbind = new AdminBind();
             DataSet ds = adminbind.Admin_Bind();
-            List<SelectListItem> firstModelList = new List<SelectListItem>();
+            List<SelectListItem> admins = new List<SelectListItem>();
             foreach (DataRow r in ds.Tables[0].Rows)
             {
-                firstModelList.Add(new SelectListItem { Text = r["UserName"].ToString(), Value = r["AdminID"].ToString() });
+                admins.Add(new SelectListItem { Text = r["UserName"].ToString(), Value = r["AdminID"].ToString() });
             }
-            ViewBag.AdminID = firstModelList;
+            ViewBag.AdminID = admins;
         }
 
 
@@ -825,12 +819,12 @@ namespace CRM_MVC.Controllers
         {
             RoleBind role = new RoleBind();
             DataSet ds = role.Role_Bind();
-            List<SelectListItem> firstModelList = new List<SelectListItem>();
+            List<SelectListItem> roles = new List<SelectListItem>();
             foreach (DataRow r in ds.Tables[0].Rows)
             {
-                firstModelList.Add(new SelectListItem { Text = r["Title"].ToString(), Value = r["RoleID"].ToString() });
+                roles.Add(new SelectListItem { Text = r["Title"].ToString(), Value = r["RoleID"].ToString() });
             }
-            ViewBag.RoleID = firstModelList;
+            ViewBag.RoleID = roles;
         }
 
 
@@ -843,10 +837,10 @@ namespace CRM_MVC.Controllers
         }
 
         [NonAction]
-        public string GetUserID_By_IsActive(string UserName)
+        public string GetIsActive_By_UserName(string UserName)
         {
             checkuser checkuser = new checkuser();
-            return checkuser.GetUserID_By_IsActive(UserName);
+            return checkuser.GetIsActive_By_UserName(UserName);
         }
     }
 

@@ -160,7 +160,7 @@ namespace CRM_MVC.Models
             using (SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["Admin"].ConnectionString))
             {
 
-                List<BD_Modules> GetRoleModulesView = new List<BD_Modules>();
+                List<BD_Modules> modules = new List<BD_Modules>();
                 SqlCommand cmd = new SqlCommand("Select * From BD_Modules", conn);
                 SqlDataAdapter sda = new SqlDataAdapter(cmd);
                 DataTable dt = new DataTable();
@@ -174,7 +174,7 @@ namespace CRM_MVC.Models
                     // defaults ('\0' and 0), and the dates hold the time of this load. A NULL in
                     // an integer column throws InvalidCastException, while a NULL ModuleName or
                     // Url becomes an empty string.
-                    GetRoleModulesView.Add(new BD_Modules
+                    modules.Add(new BD_Modules
                     {
                         ModuleID = Convert.ToInt32(dr["ModuleID"]),
                         DomainID = Convert.ToInt32(dr["DomainID"]),
@@ -187,7 +187,7 @@ namespace CRM_MVC.Models
                     });
                 }
 
-                return GetRoleModulesView;
+                return modules;
             }
         }
         /// <summary>
@@ -199,7 +199,7 @@ namespace CRM_MVC.Models
             using (SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["Admin"].ConnectionString))
             {
 
-                List<BD_Modules> GetRoleModulesView = new List<BD_Modules>();
+                List<BD_Modules> modules = new List<BD_Modules>();
                 SqlCommand cmd = new SqlCommand("Select * From UserModules where AdminID=@AdminID", conn);
                 cmd.Parameters.AddWithValue("@AdminID", AdminID);
                 SqlDataAdapter sda = new SqlDataAdapter(cmd);
@@ -212,14 +212,14 @@ namespace CRM_MVC.Models
                 {
                     // Only ModuleID is filled. Callers can use these objects for membership
                     // checks, not for display.
-                    GetRoleModulesView.Add(new BD_Modules
+                    modules.Add(new BD_Modules
                     {
                         ModuleID = Convert.ToInt32(dr["ModuleID"])
 
                     });
                 }
 
-                return GetRoleModulesView;
+                return modules;
             }
         }
 
@@ -266,10 +266,10 @@ namespace CRM_MVC.Models
                 cmd.Parameters.AddWithValue("@AdminID", AdminID);
 
                 conn.Open();
-                int isInserted = cmd.ExecuteNonQuery();
+                int isDeleted = cmd.ExecuteNonQuery();
                 conn.Close();
 
-                if (isInserted >= 1)
+                if (isDeleted >= 1)
                 {
                     return true;
                 }
@@ -304,7 +304,7 @@ namespace CRM_MVC.Models
             using (SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["Admin"].ConnectionString))
             {
 
-                List<RoleModel> GetModuleRoles = new List<RoleModel>();
+                List<RoleModel> roles = new List<RoleModel>();
                 SqlCommand cmd = new SqlCommand("SiteRoleModules_SelectOne", conn);
                 cmd.CommandType = CommandType.StoredProcedure;
                 cmd.Parameters.AddWithValue("@ModuleID", ModuleID);
@@ -316,14 +316,14 @@ namespace CRM_MVC.Models
 
                 foreach (DataRow dr in dt.Rows)
                 {
-                    GetModuleRoles.Add(new RoleModel
+                    roles.Add(new RoleModel
                     {
                         RoleID = Convert.ToInt32(dr["RoleID"])
 
                     });
                 }
 
-                return GetModuleRoles;
+                return roles;
             }
         }
     }
@@ -337,8 +337,7 @@ namespace CRM_MVC.Models
         public int CheckUserNameAvailability(string UserName)
         {
 
-            string str = ConfigurationManager.ConnectionStrings["Admin"].ConnectionString;
-            using (SqlConnection con = new SqlConnection(str))
+            using (SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["Admin"].ConnectionString))
             {
                 using (SqlCommand cmd = new SqlCommand("spCheckUserNameAvailability", con))
                 {

@@ -64,9 +64,9 @@ namespace CRM_MVC.Models
                     masters.Add(new IconMaster
                     {
                         IconID = Convert.ToInt32(dr["IconID"]),
-                        IconName= Convert.ToString((dr["IconName"] == DBNull.Value)? null: dr["IconName"].ToString()),
-                        ClassName = Convert.ToString((dr["ClassName"] == DBNull.Value) ? null : dr["ClassName"].ToString()),
-                        Status= Convert.ToString((dr["Status"] == DBNull.Value) ? null : dr["Status"].ToString()),
+                        IconName= (dr["IconName"] == DBNull.Value)? null: dr["IconName"].ToString(),
+                        ClassName = (dr["ClassName"] == DBNull.Value) ? null : dr["ClassName"].ToString(),
+                        Status= (dr["Status"] == DBNull.Value) ? null : dr["Status"].ToString(),
                         CreatedBy = Convert.ToInt32((dr["CreatedBy"] == DBNull.Value) ? null : dr["CreatedBy"].ToString()),
                         CreatedDate = Convert.ToDateTime((dr["CreatedDate"] == DBNull.Value) ? null : dr["CreatedDate"].ToString()),
                         ModifiedBy = Convert.ToInt32((dr["ModifiedBy"] == DBNull.Value) ? null : dr["ModifiedBy"].ToString()),

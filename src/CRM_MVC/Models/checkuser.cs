@@ -24,8 +24,8 @@ namespace CRM_MVC.Models
             {
                 con.Open();
                 SqlCommand cmd = new SqlCommand("Select count(*) from AdminLogin where UserName=@UserName and Password=@Password", con);
-                cmd.Parameters.AddWithValue("@UserName", (object)login.UserName ?? string.Empty);
-                cmd.Parameters.AddWithValue("@Password", (object)login.Password ?? string.Empty);
+                cmd.Parameters.AddWithValue("@UserName", login.UserName ?? string.Empty);
+                cmd.Parameters.AddWithValue("@Password", login.Password ?? string.Empty);
                 loginsuccess = Convert.ToBoolean(cmd.ExecuteScalar());
                 return loginsuccess;
             }
@@ -55,7 +55,7 @@ namespace CRM_MVC.Models
             }
         }
 
-        public string GetUserID_By_IsActive(String UserName)
+        public string GetIsActive_By_UserName(String UserName)
         {
 
             using (SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["Admin"].ConnectionString))
@@ -206,12 +206,8 @@ namespace CRM_MVC.Models
         {
 
             GetCity _GetCity = new GetCity();
-            string url = string.Empty;
-            string publicIP=string.Empty;
-
-             publicIP = "203.0.113.10"; 
-           
-            url = ConfigurationManager.AppSettings["GeoIpUrl"] + publicIP + "";
+            string publicIP = "203.0.113.10";
+            string url = ConfigurationManager.AppSettings["GeoIpUrl"] + publicIP;
             _GetCity.GetGeoCity(url);
 
             using (SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["Admin"].ConnectionString))
@@ -316,29 +312,29 @@ namespace CRM_MVC.Models
                         UserName = Convert.ToString(dr["UserName"]),
                         Password = Convert.ToString(dr["Password"]),
                         FirstName = Convert.ToString(dr["FirstName"]),
-                        LastName = Convert.ToString(dr["LastName"] == DBNull.Value ? null : dr["LastName"].ToString()),
-                        EmployeeCode = Convert.ToString(dr["EmployeeCode"] == DBNull.Value ? null : dr["EmployeeCode"].ToString()),
-                        Email = Convert.ToString(dr["Email"] == DBNull.Value ? null : dr["Email"].ToString()),
+                        LastName = dr["LastName"] == DBNull.Value ? null : dr["LastName"].ToString(),
+                        EmployeeCode = dr["EmployeeCode"] == DBNull.Value ? null : dr["EmployeeCode"].ToString(),
+                        Email = dr["Email"] == DBNull.Value ? null : dr["Email"].ToString(),
                         DOB = Convert.ToDateTime(dr["DOB"] == DBNull.Value ? null : dr["DOB"].ToString()),
-                        Gender = Convert.ToString(dr["Gender"] == DBNull.Value ? null : dr["Gender"].ToString()),
+                        Gender = dr["Gender"] == DBNull.Value ? null : dr["Gender"].ToString(),
                         DOJ = Convert.ToDateTime(dr["DOJ"] == DBNull.Value ? null : dr["DOJ"].ToString()),
-                        Address1 = Convert.ToString(dr["Address1"] == DBNull.Value ? null : dr["Address1"].ToString()),
-                        Address2 = Convert.ToString(dr["Address2"] == DBNull.Value ? null : dr["Address2"].ToString()),
-                        City = Convert.ToString(dr["City"] == DBNull.Value ? null : dr["City"].ToString()),
-                        State = Convert.ToString(dr["State"] == DBNull.Value ? null : dr["State"].ToString()),
-                        Country = Convert.ToString(dr["Country"] == DBNull.Value ? null : dr["Country"].ToString()),
-                        PinCode = Convert.ToString(dr["PinCode"] == DBNull.Value ? null : dr["PinCode"].ToString()),
-                        MobileNo = Convert.ToString(dr["MobileNo"] == DBNull.Value ? null : dr["MobileNo"].ToString()),
-                        IsAdmin = Convert.ToString(dr["IsAdmin"] == DBNull.Value ? null : dr["IsAdmin"].ToString()),
-                        IsActive = Convert.ToString(dr["IsActive"] == DBNull.Value ? null : dr["IsActive"].ToString()),
+                        Address1 = dr["Address1"] == DBNull.Value ? null : dr["Address1"].ToString(),
+                        Address2 = dr["Address2"] == DBNull.Value ? null : dr["Address2"].ToString(),
+                        City = dr["City"] == DBNull.Value ? null : dr["City"].ToString(),
+                        State = dr["State"] == DBNull.Value ? null : dr["State"].ToString(),
+                        Country = dr["Country"] == DBNull.Value ? null : dr["Country"].ToString(),
+                        PinCode = dr["PinCode"] == DBNull.Value ? null : dr["PinCode"].ToString(),
+                        MobileNo = dr["MobileNo"] == DBNull.Value ? null : dr["MobileNo"].ToString(),
+                        IsAdmin = dr["IsAdmin"] == DBNull.Value ? null : dr["IsAdmin"].ToString(),
+                        IsActive = dr["IsActive"] == DBNull.Value ? null : dr["IsActive"].ToString(),
                         CreatedBy = Convert.ToInt32(dr["CreatedBy"] == DBNull.Value ? null : dr["CreatedBy"].ToString()),
 
                         CreatedDate = Convert.ToDateTime(dr["CreatedDate"] == DBNull.Value ? null : dr["CreatedDate"].ToString()),
                         ModifiedBy = Convert.ToInt32(dr["ModifiedBy"] == DBNull.Value ? null : dr["ModifiedBy"].ToString()),
                         ModifiedDate = Convert.ToDateTime(dr["ModifiedDate"] == DBNull.Value ? null : dr["ModifiedDate"].ToString()),
                         LastAccessDate = Convert.ToDateTime(dr["LastAccessDate"] == DBNull.Value ? null : dr["LastAccessDate"].ToString()),
-                        LastVisitIP = Convert.ToString(dr["LastVisitIP"] == DBNull.Value ? null : dr["LastVisitIP"].ToString()),
-                        LastVisitLocation = Convert.ToString(dr["LastVisitLocation"] == DBNull.Value ? null : dr["LastVisitLocation"].ToString()),
+                        LastVisitIP = dr["LastVisitIP"] == DBNull.Value ? null : dr["LastVisitIP"].ToString(),
+                        LastVisitLocation = dr["LastVisitLocation"] == DBNull.Value ? null : dr["LastVisitLocation"].ToString(),
 
                     });
                 }
@@ -348,11 +344,8 @@ namespace CRM_MVC.Models
         public bool UpdateUser(AdminLogin admin)
         {
             GetCity _GetCity = new GetCity();
-            string url = string.Empty;
-            string publicIP=string.Empty;
-
-            publicIP = "203.0.113.10"; 
-            url = ConfigurationManager.AppSettings["GeoIpUrl"] + publicIP + "";
+            string publicIP = "203.0.113.10";
+            string url = ConfigurationManager.AppSettings["GeoIpUrl"] + publicIP;
 
             _GetCity.GetGeoCity(url);
 

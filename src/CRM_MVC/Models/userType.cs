@@ -151,19 +151,19 @@ namespace CRM_MVC.Models
         /// with its adminID argument, so the caller must set them. Returns true only when a row is
         /// reported affected; SET NOCOUNT ON would give -1 and false.
         /// </summary>
-        public bool UpdateDomain(Domain icon)
+        public bool UpdateDomain(Domain domain)
         {
             using (SqlConnection cn = new SqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["Admin"].ConnectionString))
             {
                 SqlCommand cmd = new SqlCommand("DomainMaster_Update", cn);
                 cmd.CommandType = CommandType.StoredProcedure;
-                cmd.Parameters.AddWithValue("@DomainID", icon.DomainID);
-                cmd.Parameters.AddWithValue("@DomainCode", icon.DomainCode);
-                cmd.Parameters.AddWithValue("@DomainName", icon.DomainName);
-                cmd.Parameters.AddWithValue("@CreatedBy", icon.CreatedBy);
-                cmd.Parameters.AddWithValue("@CreatedDate", icon.CreatedDate);
-                cmd.Parameters.AddWithValue("@ModifiedBy", icon.ModifiedBy);
-                cmd.Parameters.AddWithValue("@ModifiedDate", icon.ModifiedDate);
+                cmd.Parameters.AddWithValue("@DomainID", domain.DomainID);
+                cmd.Parameters.AddWithValue("@DomainCode", domain.DomainCode);
+                cmd.Parameters.AddWithValue("@DomainName", domain.DomainName);
+                cmd.Parameters.AddWithValue("@CreatedBy", domain.CreatedBy);
+                cmd.Parameters.AddWithValue("@CreatedDate", domain.CreatedDate);
+                cmd.Parameters.AddWithValue("@ModifiedBy", domain.ModifiedBy);
+                cmd.Parameters.AddWithValue("@ModifiedDate", domain.ModifiedDate);
                 cn.Open();
                 int i = cmd.ExecuteNonQuery();
                 cn.Close();
@@ -270,14 +270,14 @@ namespace CRM_MVC.Models
                 return masters;
             }
         }
-        public List<ViewRoleModules> GetSiteRoleModulesViews(int rid)
+        public List<ViewRoleModules> GetSiteRoleModulesViews(int moduleID)
         {
             using (SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["Admin"].ConnectionString))
             {
                 List<ViewRoleModules> masters = new List<ViewRoleModules>();
                 SqlCommand cmd = new SqlCommand("BD_SiteRoleModules_SelectOne", con);
                 cmd.CommandType = CommandType.StoredProcedure;
-                cmd.Parameters.AddWithValue("@ModuleID", rid);
+                cmd.Parameters.AddWithValue("@ModuleID", moduleID);
                 SqlDataAdapter adapter = new SqlDataAdapter(cmd);
                 DataTable dt = new DataTable();
                 con.Open();
@@ -289,7 +289,7 @@ namespace CRM_MVC.Models
                     masters.Add(new ViewRoleModules()
                     {
                         RoleName = Convert.ToString(dr["RoleName"]),
-                        ModuleID=rid
+                        ModuleID=moduleID
                     });
                 }
                 return masters;
@@ -342,7 +342,7 @@ namespace CRM_MVC.Models
         /// Deletes by ModuleID through Modules_Delete. Returns false when no row is reported
         /// affected, so an unknown id does not raise an error.
         /// </summary>
-        public bool DeleteModuleModule(int ModuleID)
+        public bool DeleteModule(int ModuleID)
         {
             using (SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["Admin"].ConnectionString))
             {
