@@ -6,7 +6,8 @@ namespace CRM_MVC.Controllers
     public class HomeController : Controller
     {
         /// <summary>
-        /// Errors from this action go to the shared error filter; Authorize requires sign-in.
+        /// MyExceptionHandler sends a visitor with no AdminID in the session to the login page;
+        /// Authorize requires sign-in.
         /// </summary>
         [MyExceptionHandler]
         [Authorize]

@@ -8,9 +8,9 @@ namespace JalnoNia.Filters
 
         public override void OnActionExecuting(ActionExecutingContext filterContext)
         {
-            var session = filterContext.HttpContext;
+            var httpContext = filterContext.HttpContext;
 
-            if (session.Session["AdminID"] == null)
+            if (httpContext.Session["AdminID"] == null)
             {
                 filterContext.Result = new RedirectResult("/Account/Login");
             }
